@@ -330,17 +330,16 @@ namespace Sage.Desktop
                 elementHistory.AppendChild(elementProducts);
                 elementHistory.AppendChild(elementModules);
 
-                Product product = new Product();
-                Module module = new Module();
-
                 foreach (IKeyValueSet products in HistoricProducts.GetAllKeyValueSets(PRODUCTS_ELEMENT_NAME))
                 {
+                    Product product = new Product();
                     product.Xml = products.Value;
                     elementProducts.AppendChild(product.Save(document));
                 }                
 
                 foreach (IKeyValueSet modules in HistoricProducts.GetAllKeyValueSets(MODULES_ELEMENT_NAME))
                 {
+                    Module module = new Module();
                     module.Xml = modules.Value;
                     elementModules.AppendChild(module.Save(document));
                 }

@@ -210,7 +210,7 @@ namespace Sage.Desktop
 				}
 				catch ( Exception e )
 				{
-					EventLogger.WriteMessage( "Desktop Task Registrar", String.Format( Strings.ErrorCreatingChainedHandlerFormat, e.Message ), MessageType.Error );
+					EventLogger.WriteMessage( "Desktop Task Registrar", String.Format( Strings.ErrorCreatingChainedHandlerFormat, keySet.Key ), MessageType.Error );
 				}
 			}
 			
