@@ -76,6 +76,7 @@ namespace Sage.LS1.UserAssistance
             Point p = new Point();
             p.X = Convert.ToInt32(ConfigUserAssistProp.LocationX);
             p.Y = Convert.ToInt32(ConfigUserAssistProp.LocationY);
+            this.StartPosition = FormStartPosition.Manual;
             this.Location = p;
             // ClientSize excludes the border and title bar, as does the size saved on close. This
             // replaces the designer size of 400 by 782.
