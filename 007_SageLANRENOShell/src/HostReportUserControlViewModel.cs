@@ -6,7 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using CrystalDecisions.CrystalReports.Engine;
-using Microsoft.Practices.Unity;
+using Unity;
 using Sage.Business.Reporting;
 using Sage.Business.Reporting.Entities;
 using Sage.Business.Reporting.ViewModels;

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using Sage.UI.AppShell;
 using Sage.LANRENO.Shell.Interfaces.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 using Sage.LANRENO.Shell.Utilities;
 using Sage.LANRENO.Shell.Interfaces;
 using Sage.LANRENO.ShellInterfaces;

@@ -237,11 +237,11 @@ namespace Sage.LANRENO.Shell.ViewModels
 		/// </summary>
 		/// <param name="oSource">Object to convert.</param>
 		/// <returns></returns>
-		private static TimeSpan ToTimeSpan(object oSource)
+		private static object ToTimeSpan(object oSource)
 		{
 			// Only TimeOfDay is kept, and any date part is dropped. A value that is neither
-			// DateTime, string nor TimeSpan throws InvalidCastException.
-			return oSource is DateTime
+			// DateTime, string nor TimeSpan throws InvalidCastException; null (no value held) gives null.
+			return oSource == null ? null : oSource is DateTime
 				? ((DateTime)oSource).TimeOfDay
 				: oSource is string
 				? DateTime.Parse(oSource as string).TimeOfDay
