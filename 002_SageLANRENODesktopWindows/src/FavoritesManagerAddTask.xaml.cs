@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Microsoft.Win32;
 using Sage.LANRENO.AccountingUI.CustomControls;
-using Sage.LANRENO.Desktop.ViewModels.ViewModelViews.AddedTask;
+using static Sage.LANRENO.Desktop.ViewModels.ViewModelViews.AddedTask;
 
 namespace Sage.LANRENO.Desktop.Windows
 {
@@ -146,7 +146,7 @@ namespace Sage.LANRENO.Desktop.Windows
                     Properties.Resources.AddWebTaskPrefix, name);
                 txtName.Text = Path.GetFileName(name);
                 SelectedValue = name;
-                TaskType = AddedTaskType.Url;
+                TaskType = AddedTaskType.Web;
             }
 
             // Focus moves to the name box with its text selected so the suggested name can be
