@@ -64,5 +64,41 @@ namespace Sage.Desktop {
                 return ResourceManager.GetString("InvalidRegistrarRequested", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error occured trying to load file &apos;{0}&apos; from &apos;{1}&apos;: {2}.
+        /// </summary>
+        internal static string ErrorOccuredLoadingFileFromProviderFolderFormat {
+            get {
+                return ResourceManager.GetString("ErrorOccuredLoadingFileFromProviderFolderFormat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error occured trying to load tasks from &apos;{0}&apos;: {1}.
+        /// </summary>
+        internal static string ErrorOccuredLoadingTasksFromFormat {
+            get {
+                return ResourceManager.GetString("ErrorOccuredLoadingTasksFromFormat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading {0}....
+        /// </summary>
+        internal static string LoadingFormat {
+            get {
+                return ResourceManager.GetString("LoadingFormat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sage on the Web.
+        /// </summary>
+        internal static string SageOnTheWeb {
+            get {
+                return ResourceManager.GetString("SageOnTheWeb", resourceCulture);
+            }
+        }
     }
 }

@@ -346,7 +346,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
                         CultureInfo.InvariantCulture,
                         "Cannot overwrite {0}. The file is read-only.",
                         fileName),
-                    this._appshell.ApplicationInfo.GetPropertyValue("Name"),
+                    (string)this._appshell.ApplicationInfo.GetPropertyValue("Name"),
                     System.Windows.Forms.MessageBoxButtons.OK,
                     System.Windows.Forms.MessageBoxIcon.Warning);
                 fileName = this.GetConfigFilenameForSave(this.DesktopConfigsDirectory, fileName);
@@ -388,7 +388,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
             {
                 System.Windows.Forms.MessageBox.Show(
                     string.Format(CultureInfo.InvariantCulture, Strings.CannotSaveFileIsReadOnlyFormat, fileName),
-                    this._appshell.ApplicationInfo.GetPropertyValue("Name"),
+                    (string)this._appshell.ApplicationInfo.GetPropertyValue("Name"),
                     System.Windows.Forms.MessageBoxButtons.OK,
                     System.Windows.Forms.MessageBoxIcon.Warning);
                 // On failure the user is asked for a new file name with the save dialog. This can
@@ -400,7 +400,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
             {
                 System.Windows.Forms.MessageBox.Show(
                     string.Format(CultureInfo.InvariantCulture, Strings.ErrorOccuredSavingFormat, fileName),
-                    this._appshell.ApplicationInfo.GetPropertyValue("Name"),
+                    (string)this._appshell.ApplicationInfo.GetPropertyValue("Name"),
                     System.Windows.Forms.MessageBoxButtons.OK,
                     System.Windows.Forms.MessageBoxIcon.Warning);
                 this.SaveDesktop();

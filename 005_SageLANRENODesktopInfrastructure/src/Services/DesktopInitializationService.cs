@@ -1,7 +1,7 @@
 using System;
 using System.Security;
 using System.Threading.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
 using Sage.LANRENO.Desktop.Core.Interfaces.Service_Interfaces;
 using Sage.LANRENO.Desktop.Infrastructure.Interfaces.Service_Interfaces;
 

@@ -13,7 +13,7 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
 	using System.Windows.Controls;
 	using Dragablz;
     using Desktop.Infrastructure.Interfaces.Service_Interfaces;
-	using Microsoft.Practices.Unity;
+	using Unity;
 	using MvvmInfrastructure.Commands;
 	using MvvmInfrastructure.ViewModels;
 	using Sage.LANRENO.Desktop.Core.Entities;

@@ -401,9 +401,10 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
         return;
       }
 
-      // The copy is a new node with the same name and tooltip. It has no Source, and SaveDataAsync
-      // needs a TaskInfoViewModel source on every task.
+      // The copy is a new node with the same name and tooltip, and, as in CopyAction, a fresh
+      // TaskInfo over the same task, so SaveDataAsync finds a TaskInfoViewModel source.
       FavoritesManagerNodeViewModel viewModel = new FavoritesManagerNodeViewModel(group, node.DisplayName) {
+        Source = node.Source is TaskInfoViewModel sourceTask ? new TaskInfoViewModel(new TaskInfo(sourceTask.SourceTaskInfo.SourceTask)) : node.Source,
         Tooltip = node.Tooltip,
       };
       CreateTaskContextMenu(viewModel);

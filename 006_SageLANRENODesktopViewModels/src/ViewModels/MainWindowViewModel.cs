@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Sage.LANRENO.Desktop.Core.Entities;
 using Sage.LANRENO.Desktop.Infrastructure.Interfaces.Service_Interfaces;
 using Sage.LANRENO.Desktop.Infrastructure.Utilities;

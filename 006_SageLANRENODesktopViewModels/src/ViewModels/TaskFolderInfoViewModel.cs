@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Sage.LANRENO.Desktop.Core.Entities;
 using Sage.LANRENO.Desktop.Infrastructure.Interfaces.Service_Interfaces;
 using Sage.LANRENO.Desktop.ViewModels.Interfaces;

@@ -8,7 +8,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
     using System.Threading;
     using System.Xml;
     using Messaging;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Sage.Activation;
     using Sage.LANRENO.Desktop.Core.Utility;
     using Sage.LANRENO.Desktop.Infrastructure.Interfaces.Service_Interfaces;

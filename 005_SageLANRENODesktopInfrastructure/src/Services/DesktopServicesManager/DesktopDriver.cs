@@ -8,7 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Sage.Configuration;
 using Sage.LANRENO.Desktop.Core.Entities;
 using Sage.LANRENO.Desktop.Infrastructure.Interfaces.Service_Interfaces;

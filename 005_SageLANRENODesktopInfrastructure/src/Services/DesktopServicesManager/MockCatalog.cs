@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.Practices.Unity;
+using Unity;
 using Sage.LANRENO.Desktop.Core.Entities;
 using Sage.LANRENO.Desktop.Infrastructure.Interfaces.Service_Interfaces;
 using Sage.UI.AppShell;

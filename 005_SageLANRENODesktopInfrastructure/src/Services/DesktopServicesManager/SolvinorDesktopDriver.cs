@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using Sage.ApplicationServices.UI;
 using Sage.ApplicationServices.UI.Desktop;
 using System.Diagnostics;
@@ -423,7 +423,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
             } catch (Exception exc) {
                 var failureMessage = String.Format(CultureInfo.InvariantCulture, "An error occurred selecting a new Solvinor Data Folder. Details: {0}", exc.Message);
                 EventLogger.WriteMessage(GetType().Name, failureMessage, MessageType.Error);
-                MessageBox.Show(failureMessage, _appshell.ApplicationInfo.GetPropertyValue("Name"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(failureMessage, (string)_appshell.ApplicationInfo.GetPropertyValue("Name"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 
             }
             return false;

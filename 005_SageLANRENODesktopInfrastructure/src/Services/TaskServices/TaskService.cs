@@ -6,7 +6,7 @@ using System.Management;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
-using Microsoft.Practices.Unity;
+using Unity;
 using Sage.STO.Core.Reporting;
 using Sage.UI.AppShell;
 using Sage.LANRENO.Desktop.Core.Entities;

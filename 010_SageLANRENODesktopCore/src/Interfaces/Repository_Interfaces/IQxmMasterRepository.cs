@@ -1,0 +1,7 @@
+namespace Sage.LANRENO.Desktop.Core.Interfaces.Repository_Interfaces
+{
+    public interface IQxmMasterRepository
+    {
+        bool QxmMasterExists();
+    }
+}

@@ -1,0 +1,112 @@
+// Stand-in for the message target dispatcher of the maker's messaging library (Sage.Messaging):
+// binds a target object's instance method, found by name with the signature
+// (string messageXml, object attachment), to a message ID on a message board.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace Sage.Messaging
+{
+    public interface IMessageTargetDispatcher
+    {
+        void RegisterMessageTargetDelegate(string messageId, object target, string methodName);
+        void RegisterMessageTargetWithReturnDelegate(string messageId, object target, string methodName);
+        void UnRegisterAll();
+    }
+
+    public interface IMessageTargetDispatcherProvider
+    {
+        IMessageTargetDispatcher MessageTargetDispatcher { get; }
+    }
+
+    /// <summary>The dispatchers an application keeps; disposing it disposes each one.</summary>
+    public interface IMessageTargetDispatchers
+    {
+    }
+
+    public class MessageTargetDispatchers : IMessageTargetDispatchers, IDisposable
+    {
+        private readonly List<IDisposable> _dispatchers = new List<IDisposable>();
+
+        public void Add(MessageTargetDispatcher dispatcher)
+        {
+            _dispatchers.Add(dispatcher);
+        }
+
+        public void Dispose()
+        {
+            _dispatchers.ForEach(d => d.Dispose());
+            _dispatchers.Clear();
+        }
+    }
+
+    public class MessageTargetDispatcher : IMessageTargetDispatcher, IDisposable
+    {
+        private readonly MessageBoard _board;
+        private readonly List<KeyValuePair<string, MessageTarget>> _registered = new List<KeyValuePair<string, MessageTarget>>();
+
+        public MessageTargetDispatcher(IMessageBoard board)
+        {
+            _board = board as MessageBoard;
+            if (_board == null)
+            {
+                throw new ArgumentException("Targets can only be registered on a MessageBoard.", "board");
+            }
+        }
+
+        public void RegisterMessageTargetDelegate(string messageId, object target, string methodName)
+        {
+            MethodInfo method = FindTarget(target, methodName, typeof(void));
+            Register(messageId, delegate(string xml, object attachment)
+            {
+                method.Invoke(target, new object[] { xml, attachment });
+                return null;
+            });
+        }
+
+        public void RegisterMessageTargetWithReturnDelegate(string messageId, object target, string methodName)
+        {
+            MethodInfo method = FindTarget(target, methodName, typeof(string));
+            Register(messageId, (xml, attachment) => (string)method.Invoke(target, new object[] { xml, attachment }));
+        }
+
+        public void UnRegisterAll()
+        {
+            foreach (KeyValuePair<string, MessageTarget> pair in _registered)
+            {
+                _board.Unregister(pair.Key, pair.Value);
+            }
+            _registered.Clear();
+        }
+
+        public void Dispose()
+        {
+            UnRegisterAll();
+        }
+
+        private void Register(string messageId, MessageTarget target)
+        {
+            _board.Register(messageId, target);
+            _registered.Add(new KeyValuePair<string, MessageTarget>(messageId, target));
+        }
+
+        private static MethodInfo FindTarget(object target, string methodName, Type returnType)
+        {
+            if (target == null)
+            {
+                throw new ArgumentNullException("target");
+            }
+            MethodInfo method = null;
+            for (Type type = target.GetType(); method == null && type != null; type = type.BaseType)
+            {
+                method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
+                    null, new[] { typeof(string), typeof(object) }, null);
+            }
+            if (method == null || method.ReturnType != returnType)
+            {
+                throw new MissingMethodException(target.GetType().FullName, methodName);
+            }
+            return method;
+        }
+    }
+}
