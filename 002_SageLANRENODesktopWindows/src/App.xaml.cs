@@ -2,17 +2,17 @@ using System.Windows;
 using Sage.Diagnostics;
 using Sage.LANRENO.Desktop.Core.Interfaces.Repository_Interfaces;
 using Sage.LANRENO.Desktop.Core.Interfaces.Service_Interfaces;
+using Sage.LANRENO.Desktop.Core.Services;
 using Sage.LANRENO.Desktop.Infrastructure.Interfaces.Service_Interfaces;
 using Sage.LANRENO.Desktop.Infrastructure.Repositories;
 using Sage.LANRENO.Desktop.Infrastructure.Services;
+using Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager;
 using Sage.LANRENO.Desktop.Infrastructure.Services.TaskServices;
-using Sage.LANRENO.Desktop.Properties;
 using Sage.LANRENO.Desktop.ViewModels.ViewModels;
 using Sage.LANRENO.SetupInfrastructure.Services;
 using Sage.Messaging;
 using Sage.UI.AppShell;
 using Unity;
-using Unity.Lifetime;
 
 namespace Sage.LANRENO.Desktop
 {
@@ -29,27 +29,25 @@ namespace Sage.LANRENO.Desktop
             // The services take the concrete container, so it is registered as itself.
             var container = new UnityContainer();
             container.RegisterInstance(container);
-            container.RegisterType<IEventLogger, EventLoggerService>(new ContainerControlledLifetimeManager());
-            container.RegisterType<IMessageTargetDispatchers, MessageTargetDispatchers>(new ContainerControlledLifetimeManager());
+            container.RegisterInstance<IEventLogger>(new EventLoggerService());
+            container.RegisterInstance<IMessageTargetDispatchers>(new MessageTargetDispatchers());
             container.RegisterType<IConfigHubService, ConfigHubService>();
             container.RegisterType<IMessagingHostService, MessagingHostService>();
             container.RegisterType<IInstalledApplicationsService, InstalledApplicationsService>();
             container.RegisterType<IQxmService, QxmService>();
-            container.RegisterType<IProductManifest, DesktopProductManifest>(new ContainerControlledLifetimeManager());
+            container.RegisterSingleton<IProductManifest, DesktopProductManifest>();
             container.RegisterType<IConfigurationRepository, ConfigurationRepository>();
+            container.RegisterSingleton<IConfigurationService, ConfigurationService>();
+            container.RegisterSingleton<ITaskService, TaskService>();
             container.RegisterType<IDesktopInitializationService, DesktopInitializationService>();
             container.RegisterType<ITaskInfoService, TaskInfoService>();
 
             // The services manager is the shell: its task registry and data store serve the view models.
-            var servicesManager = new Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager.DesktopServicesManager(container);
+            var servicesManager = new DesktopServicesManager(container);
             container.RegisterInstance<IDesktopServicesManager>(servicesManager);
             container.RegisterInstance<IAppShell>(servicesManager);
             container.RegisterInstance<IActiveTaskRegistryProvider>(servicesManager);
             container.RegisterInstance(servicesManager.GlobalDataStore);
-            var configurationService = container.Resolve<ConfigurationService>();
-            container.RegisterInstance<IConfigurationService>(configurationService);
-            servicesManager.ConfigurationService = configurationService;
-            container.RegisterType<ITaskService, TaskService>(new ContainerControlledLifetimeManager());
 
             var mainViewModel = new MainWindowViewModel(container);
             var mainWindow = new Windows.MainWindow(mainViewModel);
@@ -57,16 +55,12 @@ namespace Sage.LANRENO.Desktop
             var contentViewModel = new ContentUserControlViewModel(mainViewModel, mainWindow.ContentUserControl);
             mainWindow.ContentUserControl.ViewModel = contentViewModel;
             mainViewModel.ContentUserControlViewModel = contentViewModel;
+            // Tasks open their windows as tabs through the shell.
+            servicesManager.ContentWindows = contentViewModel;
             MainWindow = mainWindow;
             mainWindow.Show();
 
             await mainViewModel.InitializeAsync();
-        }
-
-        protected override void OnExit(ExitEventArgs e)
-        {
-            Settings.Default.Save();
-            base.OnExit(e);
         }
     }
 }

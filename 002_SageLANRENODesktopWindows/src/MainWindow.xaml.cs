@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using Microsoft.Win32;
@@ -198,6 +199,8 @@ namespace Sage.LANRENO.Desktop.Windows
             var manager = new FavoritesManager(viewModel) { Owner = this };
             viewModel.View = manager;
             manager.ShowDialog();
+            // The manager keeps its maximized state in the user settings as it closes.
+            Properties.Settings.Default.Save();
         }
 
         public void ShowAboutDialog(IDesktopServicesManager desktopServicesManager, IGetAboutBoxData aboutData)
@@ -263,6 +266,17 @@ namespace Sage.LANRENO.Desktop.Windows
                 task.Execute();
                 e.Handled = true;
             }
+        }
+
+        /// <summary>
+        /// The view model tells no change of its menu flags and command states (they follow the
+        /// drivers' permissions and the running tasks), so an opening menu binds to it anew.
+        /// </summary>
+        private void OnSubmenuOpened(object sender, RoutedEventArgs e)
+        {
+            var menuItem = (MenuItem)e.OriginalSource;
+            menuItem.DataContext = null;
+            menuItem.ClearValue(DataContextProperty);
         }
 
         private void OnSearchClick(object sender, RoutedEventArgs e)

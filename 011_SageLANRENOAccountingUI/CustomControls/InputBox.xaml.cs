@@ -26,6 +26,8 @@ namespace Sage.LANRENO.AccountingUI.CustomControls
             Title = title;
             txtValue.MaxLength = Math.Max(maxLength, 0);
             txtValue.Text = value ?? string.Empty;
+            // An empty start value raises no TextChanged, so the validator is asked here too.
+            OnValueChanged(txtValue, null);
         }
 
         /// <summary>Text shown above the text box; none when empty.</summary>

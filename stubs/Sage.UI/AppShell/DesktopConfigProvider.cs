@@ -145,6 +145,7 @@ namespace Sage.UI.AppShell
         public virtual void SaveDesktop(string fileName)
         {
             WriteEncryptedDataToFile(fileName, UpdateOption());
+            _updatedConfigContent = null;
             CurrentConfigFile = fileName;
             DoesConfigExist = true;
             SaveCurrentConfigFolder();

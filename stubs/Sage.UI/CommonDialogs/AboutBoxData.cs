@@ -7,7 +7,7 @@ namespace Sage.UI.CommonDialogs
     {
     }
 
-    public class TSApplicationData
+    public class TSApplicationData : IGetAboutBoxData
     {
         public string ProductName { get; set; }
         public string ProductVersion { get; set; }

@@ -1,10 +1,13 @@
 // Stand-in for Dragablz's tab control (Dragablz.TabablzControl) and the Dragablz XAML namespace, built
 // on the WPF TabControl: its tabs are DragablzItem containers that can be dragged sideways to reorder
-// (ItemsReorganized reports the new order), and HeaderSuffixContent is shown after the last tab.
+// (ItemsReorganized reports the new order), HeaderSuffixContent is shown after the last tab, and
+// CloseItemCommand from inside a tab asks ClosingItemCallback, then removes the tab's item.
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://dragablz.net/winfx/xaml/dragablz", "Dragablz")]
@@ -19,11 +22,18 @@ namespace Dragablz
         public static readonly DependencyProperty HeaderSuffixContentProperty = DependencyProperty.Register(
             "HeaderSuffixContent", typeof(object), typeof(TabablzControl));
 
+        public static readonly DependencyProperty ClosingItemCallbackProperty = DependencyProperty.Register(
+            "ClosingItemCallback", typeof(ItemActionCallback), typeof(TabablzControl));
+
+        /// <summary>Closes the tab it is raised in.</summary>
+        public static readonly RoutedCommand CloseItemCommand = new RoutedCommand("CloseItem", typeof(TabablzControl));
+
         private static readonly ControlTemplate DefaultTemplate = CreateTemplate();
 
         public TabablzControl()
         {
             Template = DefaultTemplate;
+            CommandBindings.Add(new CommandBinding(CloseItemCommand, OnCloseItem));
         }
 
         public event ItemsReorganizedEventHandler ItemsReorganized;
@@ -32,6 +42,13 @@ namespace Dragablz
         {
             get { return GetValue(HeaderSuffixContentProperty); }
             set { SetValue(HeaderSuffixContentProperty, value); }
+        }
+
+        /// <summary>Asked before a tab closes; it may cancel the close.</summary>
+        public ItemActionCallback ClosingItemCallback
+        {
+            get { return (ItemActionCallback)GetValue(ClosingItemCallbackProperty); }
+            set { SetValue(ClosingItemCallbackProperty, value); }
         }
 
         protected override DependencyObject GetContainerForItemOverride()
@@ -59,6 +76,30 @@ namespace Dragablz
                 item.LogicalIndex = byPlace.IndexOf(item);
             }
             ItemsReorganized?.Invoke(items);
+        }
+
+        private void OnCloseItem(object sender, ExecutedRoutedEventArgs e)
+        {
+            var item = ContainerFromElement(this, e.OriginalSource as DependencyObject) as DragablzItem;
+            if (item == null)
+            {
+                return;
+            }
+            e.Handled = true;
+            var args = new ItemActionCallbackArgs<TabablzControl>(this, item);
+            ClosingItemCallback?.Invoke(args);
+            if (!args.IsCancelled)
+            {
+                object data = ItemContainerGenerator.ItemFromContainer(item);
+                if (ItemsSource is IList)
+                {
+                    ((IList)ItemsSource).Remove(data);
+                }
+                else
+                {
+                    Items.Remove(data);
+                }
+            }
         }
 
         // Header row (the tabs, then HeaderSuffixContent) above the selected tab's content.

@@ -1,7 +1,8 @@
 // Stand-in for Telerik UI for WPF's tree view (Telerik.Windows.Controls.RadTreeView) and the
 // Telerik XAML namespace, built on the WPF TreeView. It raises what its callers handle: ItemPrepared
-// for each item container, LoadOnDemand for a shown item that has no children yet, and drag and drop
-// of its items through the DragDropManager events with TreeViewDragDropOptions in the payload.
+// for each item container, LoadOnDemand (when IsLoadOnDemandEnabled) for a shown item that has no
+// children yet, and drag and drop (when IsDragDropEnabled) of its items through the DragDropManager
+// events with TreeViewDragDropOptions in the payload.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -36,6 +37,12 @@ namespace Telerik.Windows.Controls
 
         public event EventHandler<RadTreeViewItemPreparedEventArgs> ItemPrepared;
 
+        /// <summary>Whether its items can be dragged; off by default.</summary>
+        public bool IsDragDropEnabled { get; set; }
+
+        /// <summary>Whether LoadOnDemand is raised; off by default.</summary>
+        public bool IsLoadOnDemandEnabled { get; set; }
+
         /// <summary>Raised on an item (OriginalSource) that is shown and has no children yet.</summary>
         public event EventHandler<RadRoutedEventArgs> LoadOnDemand
         {
@@ -62,6 +69,10 @@ namespace Telerik.Windows.Controls
         internal void OnItemPrepared(RadTreeViewItem item)
         {
             ItemPrepared?.Invoke(this, new RadTreeViewItemPreparedEventArgs(item));
+            if (!IsLoadOnDemandEnabled)
+            {
+                return;
+            }
             // Asked once its bindings are in place, so a folder gets its children (and its expander)
             // as soon as it is shown.
             Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
@@ -77,7 +88,7 @@ namespace Telerik.Windows.Controls
         {
             base.OnPreviewMouseLeftButtonDown(e);
             dragStart = e.GetPosition(this);
-            dragItem = FindItem(e.OriginalSource as DependencyObject);
+            dragItem = IsDragDropEnabled ? FindItem(e.OriginalSource as DependencyObject) : null;
         }
 
         protected override void OnPreviewMouseMove(MouseEventArgs e)

@@ -300,14 +300,14 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
 
         /// <summary>
         /// Executes the layout's start-up tasks; a task with a saved window gets that window's
-        /// settings first.
+        /// settings first (a task reference hands them to the task it refers to).
         /// </summary>
         public void LaunchInitialStartupTasks(Collection<Tuple<string, string, string>> startupTasksParamInfo)
         {
             foreach (var task in ConfigurationService.StartupTasks.ToList())
             {
                 var windowInfo = startupTasksParamInfo == null ? null : startupTasksParamInfo.FirstOrDefault(info => info.Item1 == task.ID);
-                var settings = task as ISettings;
+                var settings = (task is TaskReference ? ((TaskReference)task).ReferencedTask : task) as ISettings;
                 if (windowInfo != null && settings != null)
                 {
                     settings.XML = windowInfo.Item3;
@@ -337,18 +337,17 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
         /// <summary>The drivers decide; when they agree the shell closes them.</summary>
         public bool AppShell_Closing()
         {
-            if (_applicationManager != null)
+            if (_applicationManager != null && !_applicationManager.CanClose())
             {
-                if (!_applicationManager.CanClose())
-                {
-                    return false;
-                }
-
-                IsClosing = true;
-                _applicationManager.Close();
+                return false;
             }
 
             IsClosing = true;
+            if (_applicationManager != null)
+            {
+                _applicationManager.Close();
+            }
+
             return true;
         }
 
@@ -389,7 +388,8 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
         public void Dispose()
         {
             _messageTargetDispatcher.Dispose();
-            if (_applicationManager != null)
+            // The application manager disposes its main driver unchecked, so only once it has one.
+            if (_applicationManager != null && _applicationManager.AppDrivers != null)
             {
                 _applicationManager.Dispose();
             }
