@@ -9,6 +9,7 @@ using Sage.LANRENO.Desktop.Core.Entities;
 using Sage.LANRENO.Desktop.Infrastructure.Interfaces.Service_Interfaces;
 using Sage.LANRENO.Desktop.Infrastructure.Repositories;
 using Sage.LANRENO.Desktop.Infrastructure.Services;
+using Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager;
 using Sage.Messaging;
 using Sage.UI.AppShell;
 using Unity;
@@ -16,17 +17,24 @@ using Xunit;
 
 namespace Sage.Tests
 {
-    public class InfrastructureTests : InfrastructureTestBase
+    public class InfrastructureTests : DesktopTestBase
     {
+        /// <summary>The shell's first start-up stage: the application manager reads the settings.</summary>
+        private ApplicationManager LoadApplication()
+        {
+            Assert.True(Shell.InitializeAsync().Result.Item1);
+            return (ApplicationManager)Shell.ApplicationInfo;
+        }
+
         [Fact]
         public void ApplicationManager_ReadsTheShippedApplicationSettings()
         {
-            AppManager.Load();
+            var application = LoadApplication();
 
-            Assert.Equal("Desktop", AppManager.GetPropertyValue("Name"));
-            Assert.Equal("Common Desktop", AppManager.GetPropertyValue("VersionIndependentConfigPath"));
-            Assert.Equal(ConfigLocator.ConfigurationFolder, AppManager.BaseSharedConfigPath);
-            Assert.Contains("Sage.Desktop.DesktopTaskProvider", (string)AppManager.GetPropertyValue("CatalogProviderInfo"));
+            Assert.Equal("Desktop", application.GetPropertyValue("Name"));
+            Assert.Equal("Common Desktop", application.GetPropertyValue("VersionIndependentConfigPath"));
+            Assert.Equal(ConfigLocator.ConfigurationFolder, application.BaseSharedConfigPath);
+            Assert.Contains("Sage.Desktop.DesktopTaskProvider", (string)application.GetPropertyValue("CatalogProviderInfo"));
         }
 
         [Fact]
@@ -35,8 +43,9 @@ namespace Sage.Tests
             File.WriteAllText(Path.Combine(ConfigLocator.ConfigurationFolder, "ApplicationSettings.tmbsx"),
                 @"<S><Application Name='D' AllowTaskCustomization='true' TaskTypeName='T' AllowStartupTaskSelecting='false' BaseConfigPath='B' ExtensionConfigPath='E'/></S>");
 
-            var error = Assert.Throws<InvalidOperationException>(() => AppManager.Load());
-            Assert.Equal("No CatalogProvider node was found in the application settings.", error.Message);
+            var stage = Shell.InitializeAsync().Result;
+            Assert.False(stage.Item1);
+            Assert.Equal("No CatalogProvider node was found in the application settings.", stage.Item2);
         }
 
         [Fact]
@@ -107,7 +116,7 @@ namespace Sage.Tests
             var file = tasks.CreateFileTask("Notes", Path.Combine(Root, "notes.txt"));
             var web = tasks.CreateWebTask("Site", "https://site.example.com");
 
-            Assert.Equal("https://help.example.com", ((TestContentWindows)Shell.ContentWindows).Windows.Single().GetDocumentName());
+            Assert.Equal("https://help.example.com", Content.Tabs.Single().Window.GetDocumentName());
             Assert.Equal("Notes", file.ShortName);
             Assert.Equal("Program: " + Path.Combine(Root, "notes.txt"), file.TypeDescription);
             Assert.Equal("Site", web.ShortName);
@@ -119,8 +128,8 @@ namespace Sage.Tests
         {
             var folder = Path.Combine(Root, "Payroll");
             DesktopRegistrar.TaskRegistrar.RegisterTasks("Payroll.Tasks", folder, "Payroll");
-            AppManager.Load();
-            AppManager.LoadAppDrivers();
+            LoadApplication();
+            Assert.True(Shell.ActivateAsync().Result.Item1);
 
             var known = Shell.LocalMessageBoard.SendMessage(new MessageTypeDescriptor("ResolveProviderKey").Xml, "Payroll.Tasks");
             var unknown = Shell.LocalMessageBoard.SendMessage(new MessageTypeDescriptor("ResolveProviderKey").Xml, "Other");
@@ -132,33 +141,33 @@ namespace Sage.Tests
         [Fact]
         public void DesktopDriver_RefusesToCloseWhileATaskRuns()
         {
-            AppManager.Load();
-            AppManager.LoadAppDrivers();
+            LoadApplication();
+            Assert.True(Shell.ActivateAsync().Result.Item1);
             var registry = (ActiveTaskRegistry)Shell.ActiveTaskRegistry;
             var running = new TaskInstance(Container.Resolve<ITaskService>().CreateWebTask("Busy", "https://busy.example.com"), Process.GetCurrentProcess().Id, IntPtr.Zero, true);
             registry.Add(running);
 
             var canClose = true;
-            var warnings = ClosingMessageBoxes(() => canClose = AppManager.CanClose());
+            var warnings = ClosingMessageBoxes(() => canClose = Shell.AppShell_Closing());
             Assert.False(canClose);
             Assert.Contains("Desktop", warnings);
 
             registry.Remove(running);
-            Assert.True(AppManager.CanClose());
+            Assert.True(Shell.AppShell_Closing());
         }
 
         [Fact]
         public void DesktopInitialization_NeedsTheMasterQueryFile()
         {
             var initialization = Container.Resolve<IDesktopInitializationService>();
+            var masterQuery = Path.Combine(PathRegistrar.ResolveUrl("tspath://Accounting.Global"), "master.qxm");
+            File.Delete(masterQuery);
 
             var missing = initialization.InitializeAsync().Result;
             Assert.False(missing.Item1);
             Assert.Equal("The master query file (master.qxm) cannot be found.", missing.Item2);
 
-            var global = PathRegistrar.ResolveUrl("tspath://Accounting.Global");
-            Directory.CreateDirectory(global);
-            File.WriteAllText(Path.Combine(global, "master.qxm"), string.Empty);
+            File.WriteAllText(masterQuery, string.Empty);
             Assert.True(initialization.InitializeAsync().Result.Item1);
         }
     }

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Sage.Tests
 {
-    public class ViewModelsTests : ViewModelsTestBase
+    public class ViewModelsTests : DesktopTestBase
     {
         /// <summary>A layout with a start-up page and the favourite groups Reports (Sales, Costs) and Daily.</summary>
         private static readonly string Favorites = "<Tasks><StartupTask><Task ActivationType='DOT_NET' Assembly='Sage.UI' Type='Sage.UI.AppShell.WebLinkTask'>"

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using Sage.Configuration;
 using Sage.Diagnostics;
 using Sage.LANRENO.Desktop.Core.Interfaces;
@@ -27,10 +30,10 @@ namespace Sage.Tests
     /// program does, on a temp root holding the shipped ApplicationSettings.tmbsx and master.qxm.
     /// Only the views are test doubles.
     /// </summary>
-    public abstract class ViewModelsTestBase : IDisposable
+    public abstract class DesktopTestBase : IDisposable
     {
         private readonly string _savedRoot = Environment.GetEnvironmentVariable("SAGE_DESKTOP_ROOT");
-        protected readonly string Root = Path.Combine(Path.GetTempPath(), "ViewModelsTests-" + Guid.NewGuid().ToString("N"));
+        protected readonly string Root = Path.Combine(Path.GetTempPath(), "DesktopTests-" + Guid.NewGuid().ToString("N"));
         protected readonly UnityContainer Container = new UnityContainer();
         protected readonly RecordingServicesManager Shell;
         protected readonly MainWindowViewModel Main;
@@ -38,7 +41,7 @@ namespace Sage.Tests
         protected readonly TestContentView ContentView = new TestContentView();
         protected readonly ContentUserControlViewModel Content;
 
-        protected ViewModelsTestBase()
+        protected DesktopTestBase()
         {
             Environment.SetEnvironmentVariable("SAGE_DESKTOP_ROOT", Root);
             string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SageData", "Shared", "Common Desktop", "Version 2.0", "ApplicationSettings.tmbsx");
@@ -96,6 +99,29 @@ namespace Sage.Tests
         {
             return "<Task ActivationType='DOT_NET' Assembly='Sage.UI' Type='Sage.UI.AppShell.WebLinkTask'><TaskInfo ID='" + id
                 + "' ShortName='" + name + "' LongName='" + name + "' URL='" + url + "'/></Task>";
+        }
+
+        /// <summary>Runs action while another thread closes every form it opens (message boxes); returns their captions.</summary>
+        protected static List<string> ClosingMessageBoxes(Action action)
+        {
+            var captions = new List<string>();
+            var done = false;
+            var closer = new Thread(() =>
+            {
+                while (!Volatile.Read(ref done))
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        lock (captions) { captions.Add(form.Text); }
+                        form.BeginInvoke(new Action(form.Close));
+                    }
+                    Thread.Sleep(200);
+                }
+            }) { IsBackground = true };
+            closer.Start();
+            try { action(); }
+            finally { Volatile.Write(ref done, true); }
+            return captions;
         }
 
         public void Dispose()
