@@ -426,10 +426,10 @@ namespace Sage.LANRENO.Shell
       {
         if (View != null)
         {
-          // The first pass only validates fixed selections, those with no prompt and at most one
+          // The first pass only validates fixed selections, those with no prompt and exactly one
           // file, so a missing file is reported before the user is asked anything. These
           // selections are never given a new table location afterwards.
-          if (!fs.AskName && fs.FileSelectionList.Count <= 1)
+          if (!fs.AskName && fs.FileSelectionList.Count == 1)
           {
             try
             {
@@ -1017,6 +1017,7 @@ namespace Sage.LANRENO.Shell
         if (value != _bIsReportLoaded)
         {
           _bIsReportLoaded = value;
+          RaisePropertyChanged("IsReportLoaded");
           RaisePropertyChanged("Parameters");
           RaisePropertyChanged("IsRefreshCommandEnabled");
         }

@@ -20,15 +20,16 @@ namespace Sage.Tests
         }
 
         [Fact]
-        public void TimeLookupParameter_WithoutValue_ReadsNoValue()
+        public void TimeLookupParameter_WithoutValue_ReadsNoValue_AndItsDefaultAsTimeOfDay()
         {
-            File.WriteAllText(_file, "<Report Version=\"2\"><Parameter Name=\"tsRange(Shifts)\" Type=\"Time\" Multiple=\"true\" /></Report>");
+            File.WriteAllText(_file, "<Report Version=\"2\"><Parameter Name=\"tsRange(Shifts)\" Type=\"Time\" Multiple=\"true\"><Default Value=\"13:30:00\" /></Parameter></Report>");
             var document = new ReportDocument();
             document.Load(_file);
             var parameter = new ParameterFieldViewModel(new CrystalReportAdapter(document).ParameterFieldDefinitions.Single());
 
             Assert.True(parameter.IsTSRange);
             Assert.Null(parameter.Value);
+            Assert.Equal(new TimeSpan(13, 30, 0), parameter.DefaultValues.Single());
         }
     }
 }

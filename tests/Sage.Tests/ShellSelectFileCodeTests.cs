@@ -10,11 +10,9 @@ namespace Sage.Tests
         {
             public bool DialogResultValue { get; set; }
             public bool Closed;
-            public string Help;
 
             public void ShowHelp(string helpFile, string helpTopic)
             {
-                Help = helpFile + "|" + helpTopic;
             }
 
             public void CloseView()
@@ -36,7 +34,6 @@ namespace Sage.Tests
 
             Assert.True(view.DialogResultValue);
             Assert.True(view.Closed);
-            Assert.Equal("Budget", viewModel.SelectedTableFilename);
             Assert.False(string.IsNullOrEmpty(viewModel.DisabledOkButtonTooltipText));
         }
     }

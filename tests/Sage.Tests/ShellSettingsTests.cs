@@ -7,6 +7,7 @@ namespace Sage.Tests
     public class ShellSettingsTests
     {
         // MarshallablePlugin itself needs System.AddIn.Contract, which Mono lacks; the proxy is its desktop end.
+        // ReportUserControlViewModel (the plug-in's arguments) does not load either: its FrameworkElement field needs PresentationFramework.
         [Fact]
         public void SettingsChange_IsRelayedAsItsXml()
         {

@@ -1,5 +1,5 @@
 // Stand-in for Sage.GoldInterop.tsxCore, the interop face of the maker's accounting engine:
-// preferences and reads of data files. Preferences lie in <root>\Preferences\<location>.xml as
+// preferences and reads of data files. Machine preferences lie in <root>\Preferences\Machine.xml as
 // <Preferences><Section Name="XPREF_TSPREF"><Preference Name="XPREF_LETTERHEAD_STYLE" Value="3"/>
 // </Section></Preferences> (root: LibraryManager, env SAGE_DESKTOP_ROOT). Data files: see DataFile.
 using System;
@@ -22,25 +22,19 @@ namespace Sage.GoldInterop
     {
         public enum PrefLocation
         {
-            tsxPrefLocationMachine,
-            tsxPrefLocationUser,
-            tsxPrefLocationCompany
+            tsxPrefLocationMachine
         }
 
-        /// <summary>The data folder given to Initialize; company preferences lie there.</summary>
-        public static string DataFolder { get; private set; }
-
+        /// <summary>The stand-in engine needs no company to read preferences and data files.</summary>
         public static void Initialize(string dataFolder, string userID, string password)
         {
-            DataFolder = dataFolder;
         }
 
         /// <summary>The stored preference; when none is stored, the letterhead style is "1" (none) and others are empty.</summary>
         public static string GetPreference(PrefLocation location, XPref section, XPref key)
         {
-            string file = location == PrefLocation.tsxPrefLocationCompany
-                ? Path.Combine(DataFolder ?? string.Empty, "Preferences.xml")
-                : Path.Combine(Path.Combine(LibraryManager.Root, "Preferences"), (location == PrefLocation.tsxPrefLocationMachine ? "Machine" : "User") + ".xml");
+            // The only location there is: the machine.
+            string file = Path.Combine(Path.Combine(LibraryManager.Root, "Preferences"), "Machine.xml");
             string value = null;
             if (File.Exists(file))
             {

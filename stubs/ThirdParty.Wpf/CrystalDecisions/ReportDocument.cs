@@ -35,11 +35,6 @@ namespace CrystalDecisions.CrystalReports.Engine
         public Database Database { get; private set; }
         public SummaryInfo SummaryInfo { get; private set; }
 
-        public bool IsLoaded
-        {
-            get { return FileName != null; }
-        }
-
         public void Load(string filename)
         {
             XElement root = XDocument.Load(filename).Root;

@@ -82,11 +82,6 @@ namespace Sage.Business.Reporting
                 _formula = formula;
             }
 
-            public string Name
-            {
-                get { return _formula.Name; }
-            }
-
             public string Text
             {
                 get { return _formula.Text; }

@@ -46,7 +46,6 @@ namespace Sage.STO.Core.Reporting
 
     public interface IFormulaFieldDefinition
     {
-        string Name { get; }
         /// <summary>The formula text as written in the report, string literals with their quotes.</summary>
         string Text { get; }
     }
