@@ -37,7 +37,7 @@ namespace Sage.Tests
             Assert.Equal(new[] { Strings.MachineNotLicensed }, View.Errors);
             Assert.Equal(new[] { "Desktop" }, Main.AssistanceSourceItems);
             Assert.Equal("Desktop - Default", Main.Title);
-            Assert.Equal("News", Content.Tabs.First().HeaderText);
+            Assert.Equal(new[] { "News", "My Solvinor", "Customer Portal", "Support Online" }, Content.Tabs.Select(t => t.HeaderText));
             Assert.Equal(new[] { 0 }, ContentView.Shown);
         }
 

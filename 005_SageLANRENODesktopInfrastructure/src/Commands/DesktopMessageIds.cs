@@ -5,10 +5,6 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Commands
     /// </summary>
     public static class DesktopMessageIds
     {
-        /// <summary>Attachment: a task provider key; the answer carries ReturnParam "ProviderFolder".</summary>
-        public const string ResolveProviderKey = "ResolveProviderKey";
-        public const string MyTasksInitialized = "MyTasksInitialized";
-        public const string DataFolderChanged = "DATA_FOLDER_CHANGED";
         /// <summary>Attachment: a ReferenceReturnContainer that receives the about-box data.</summary>
         public const string GetAboutBoxData = "GetAboutBoxData";
     }

@@ -19,25 +19,13 @@ namespace Sage.Messaging
         IMessageTargetDispatcher MessageTargetDispatcher { get; }
     }
 
-    /// <summary>The dispatchers an application keeps; disposing it disposes each one.</summary>
+    /// <summary>The dispatchers an application keeps (the desktop only resolves and holds it).</summary>
     public interface IMessageTargetDispatchers
     {
     }
 
-    public class MessageTargetDispatchers : IMessageTargetDispatchers, IDisposable
+    public class MessageTargetDispatchers : IMessageTargetDispatchers
     {
-        private readonly List<IDisposable> _dispatchers = new List<IDisposable>();
-
-        public void Add(MessageTargetDispatcher dispatcher)
-        {
-            _dispatchers.Add(dispatcher);
-        }
-
-        public void Dispose()
-        {
-            _dispatchers.ForEach(d => d.Dispose());
-            _dispatchers.Clear();
-        }
     }
 
     public class MessageTargetDispatcher : IMessageTargetDispatcher, IDisposable

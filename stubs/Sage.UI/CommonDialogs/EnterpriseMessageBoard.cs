@@ -28,17 +28,7 @@ namespace Sage.UI.CommonDialogs
     public class EnterpriseMessageBoard : IMessageBoard
     {
         public const string DIALOG_TITLE = "DIALOG_TITLE";
-        private readonly IDataFolderDialog _dialog;
-
-        public EnterpriseMessageBoard()
-            : this(new DataFolderDialog())
-        {
-        }
-
-        public EnterpriseMessageBoard(IDataFolderDialog dialog)
-        {
-            _dialog = dialog;
-        }
+        private readonly IDataFolderDialog _dialog = new DataFolderDialog();
 
         public string SendMessage(string messageXml, object attachment)
         {

@@ -69,9 +69,9 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
         public event EventHandler<TitleUpdateEventArgs> BeforeWindowTitleUpdate;
 
         /// <summary>Whether the accounting driver refreshes the task information file in the background.</summary>
-        public static bool IsUseTaskInformationFileEnabled { get; set; }
+        public static bool IsUseTaskInformationFileEnabled => Properties.Settings.UseTaskInformationFile;
 
-        public static int UpdateTaskInformationFileIntervalInMinutes { get; set; } = 60;
+        public static int UpdateTaskInformationFileIntervalInMinutes => Properties.Settings.UpdateTaskInformationFileIntervalInMinutes;
 
         public string ID { get; private set; }
 
@@ -236,7 +236,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
             get
             {
                 var container = new ReferenceReturnContainer();
-                _localMessageBoard.SendMessage(new MessageTypeDescriptor("GetAboutBoxData").Xml, container);
+                _localMessageBoard.SendMessage(new MessageTypeDescriptor(Commands.DesktopMessageIds.GetAboutBoxData).Xml, container);
                 return container.ReferenceValue as IGetAboutBoxData;
             }
         }

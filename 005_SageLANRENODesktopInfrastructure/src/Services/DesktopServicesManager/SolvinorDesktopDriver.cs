@@ -1223,7 +1223,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
                     clientNumber = new StreamReader(fs).ReadLine();
                 }
             } catch (Exception exc) {
-                Trace.WriteLine(string.Format(CultureInfo.CurrentCulture, "Failed to read culture from Country.txt: {0}", exc.Message));
+                Trace.WriteLine(string.Format(CultureInfo.CurrentCulture, "Failed to read the client number from Client.txt: {0}", exc.Message));
             } finally {
                 if (fs != null) {
                     fs.Close();
