@@ -40,6 +40,7 @@ namespace Sage.LANRENO.Desktop.Windows
             InitializeComponent();
             viewModel.IsApplicationsRadioButtonChecked = true;
             viewModel.InitializationComplete += OnInitializationComplete;
+            viewModel.PropertyChanged += OnViewModelPropertyChanged;
         }
 
         public MainWindowViewModel ViewModel { get; private set; }
@@ -205,8 +206,13 @@ namespace Sage.LANRENO.Desktop.Windows
 
         public void ShowAboutDialog(IDesktopServicesManager desktopServicesManager, IGetAboutBoxData aboutData)
         {
-            MessageBox.Show(this, string.Format(Properties.Resources.AboutText, Title, Assembly.GetExecutingAssembly().GetName().Version),
-                Properties.Resources.AboutTitle, MessageBoxButton.OK, MessageBoxImage.Information);
+            // The drivers' data names the product, its version and the data folder; without it the
+            // window title and the program's version stand in.
+            var data = aboutData as TSApplicationData;
+            string text = data == null
+                ? string.Format(Properties.Resources.AboutText, Title, Assembly.GetExecutingAssembly().GetName().Version, string.Empty)
+                : string.Format(Properties.Resources.AboutText, data.ProductName, data.ProductVersion, data.CurrentDataFolder);
+            MessageBox.Show(this, text, Properties.Resources.AboutTitle, MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         public void InitConfigValues(string baseApplicationConfig, string baseExtensionConfig)
@@ -223,14 +229,25 @@ namespace Sage.LANRENO.Desktop.Windows
         }
 
         /// <summary>
-        /// Once started, loads the applications' task tree with each application's tasks and the
-        /// folders left expanded.
+        /// Once started, loads the applications' task tree.
         /// </summary>
         private async void OnInitializationComplete(object sender, EventArgs e)
         {
+            await ViewModel.LoadApplicationsAsync();
+        }
+
+        /// <summary>
+        /// Each new list of applications (at start and when the catalogue reloads, as after a
+        /// company change) gets each application's tasks and the folders left expanded.
+        /// </summary>
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != "Applications")
+            {
+                return;
+            }
             try
             {
-                await ViewModel.LoadApplicationsAsync();
                 foreach (TaskFolderInfoViewModel application in ViewModel.Applications)
                 {
                     application.LoadChildren();
@@ -244,13 +261,15 @@ namespace Sage.LANRENO.Desktop.Windows
         }
 
         /// <summary>
-        /// Loads the children of the shown folders, so those with children can be expanded.
+        /// Loads the children of the shown folders, so those with children can be expanded. A folder
+        /// emptied when one of its tasks changed state loads again when it is expanded or chosen.
         /// </summary>
         private void OnTaskFolderExpanded(object sender, RoutedEventArgs e)
         {
             var folder = ((FrameworkElement)e.OriginalSource).DataContext as TaskFolderInfoViewModel;
             if (folder != null)
             {
+                folder.LoadChildren();
                 foreach (TaskFolderInfoViewModel child in folder.Children.OfType<TaskFolderInfoViewModel>())
                 {
                     child.LoadChildren();

@@ -56,7 +56,7 @@ namespace Sage.LANRENO.Desktop.Properties {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to {0} Version {1}.
+        ///   Looks up a localized string similar to {0} Version {1} {2}.
         /// </summary>
         internal static string AboutText {
             get {
