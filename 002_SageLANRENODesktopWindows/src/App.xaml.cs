@@ -25,6 +25,8 @@ namespace Sage.LANRENO.Desktop
         protected override async void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // Plug-in hosts left by a desktop that is no longer running are ended.
+            TaskService.KillOrphanedChildProcesses();
 
             // The services take the concrete container, so it is registered as itself.
             var container = new UnityContainer();
