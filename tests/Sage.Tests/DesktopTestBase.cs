@@ -30,10 +30,8 @@ namespace Sage.Tests
     /// program does, on a temp root holding the shipped ApplicationSettings.tmbsx and master.qxm.
     /// Only the views are test doubles.
     /// </summary>
-    public abstract class DesktopTestBase : IDisposable
+    public abstract class DesktopTestBase : TempRootTestBase
     {
-        private readonly string _savedRoot = Environment.GetEnvironmentVariable("SAGE_DESKTOP_ROOT");
-        protected readonly string Root = Path.Combine(Path.GetTempPath(), "DesktopTests-" + Guid.NewGuid().ToString("N"));
         protected readonly UnityContainer Container = new UnityContainer();
         protected readonly RecordingServicesManager Shell;
         protected readonly MainWindowViewModel Main;
@@ -43,7 +41,6 @@ namespace Sage.Tests
 
         protected DesktopTestBase()
         {
-            Environment.SetEnvironmentVariable("SAGE_DESKTOP_ROOT", Root);
             string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SageData", "Shared", "Common Desktop", "Version 2.0", "ApplicationSettings.tmbsx");
             Directory.CreateDirectory(ConfigLocator.ConfigurationFolder);
             File.Copy(shipped, Path.Combine(ConfigLocator.ConfigurationFolder, "ApplicationSettings.tmbsx"));
@@ -124,14 +121,10 @@ namespace Sage.Tests
             return captions;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             TaskReferenceFactory.ClearActiveTasks();
-            Environment.SetEnvironmentVariable("SAGE_DESKTOP_ROOT", _savedRoot);
-            if (Directory.Exists(Root))
-            {
-                Directory.Delete(Root, true);
-            }
+            base.Dispose();
         }
     }
 

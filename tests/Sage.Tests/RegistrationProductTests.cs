@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Sage.Tests
 {
-    public class RegistrationProductTests : RegistrationTestBase
+    public class RegistrationProductTests : TempRootTestBase
     {
         private static XmlElement Parse(string xml)
         {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Sage.Tests
 {
-    public class RegistrationTaskTests : RegistrationTestBase
+    public class RegistrationTaskTests : TempRootTestBase
     {
         private const string Suite = "F2647C1D-D95B-4725-A4D5-B21D2D14D554";
         private const string Product = "8CF4310B-E044-45d0-ADA3-98DDA1B0FB04";

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Sage.Configuration;
 using Sage.Desktop;
@@ -7,28 +6,7 @@ using Xunit;
 
 namespace Sage.Tests
 {
-    /// <summary>Points SAGE_DESKTOP_ROOT at a fresh temp folder for one test and restores it after.</summary>
-    public abstract class RegistrationTestBase : IDisposable
-    {
-        private readonly string _savedRoot = Environment.GetEnvironmentVariable("SAGE_DESKTOP_ROOT");
-        protected readonly string Root = Path.Combine(Path.GetTempPath(), "RegistrationTests-" + Guid.NewGuid().ToString("N"));
-
-        protected RegistrationTestBase()
-        {
-            Environment.SetEnvironmentVariable("SAGE_DESKTOP_ROOT", Root);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("SAGE_DESKTOP_ROOT", _savedRoot);
-            if (Directory.Exists(Root))
-            {
-                Directory.Delete(Root, true);
-            }
-        }
-    }
-
-    public class RegistrationTests : RegistrationTestBase
+    public class RegistrationTests : TempRootTestBase
     {
         [Fact]
         public void Desktops_AreRegisteredListedAndUnregistered()

@@ -10,15 +10,13 @@ using Xunit;
 namespace Sage.Tests
 {
     // The help window as Program starts it (new MainFrm(args)), shown under Xvfb on a temp copy of the shipped data.
-    public class UserAssistanceTests : IDisposable
+    public class UserAssistanceTests : TempRootTestBase
     {
-        private readonly string oldRoot = Environment.GetEnvironmentVariable("SAGE_DESKTOP_ROOT");
-        private readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly string folder;
 
         public UserAssistanceTests()
         {
-            folder = Path.Combine(root, "Shared", "Common Desktop", "Version 2.0", "User Assistance");
+            folder = Path.Combine(Root, "Shared", "Common Desktop", "Version 2.0", "User Assistance");
             string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SageData", "Shared", "Common Desktop", "Version 2.0", "User Assistance");
             foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
             {
@@ -26,13 +24,6 @@ namespace Sage.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
-            Environment.SetEnvironmentVariable("SAGE_DESKTOP_ROOT", root);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("SAGE_DESKTOP_ROOT", oldRoot);
-            Directory.Delete(root, true);
         }
 
         private static MainFrm Show(params string[] args)
