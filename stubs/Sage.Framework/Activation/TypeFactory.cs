@@ -2,7 +2,6 @@
 // creates the .NET type an XML element names through its attributes ActivationType="DOT_NET",
 // Assembly (simple name), Type (full name) and optional Codebase (folder or registered path).
 using System;
-using System.IO;
 using System.Reflection;
 using System.Xml;
 
@@ -64,18 +63,9 @@ namespace Sage.Activation
                     return loaded;
                 }
             }
-            foreach (string folder in new[] { CodebaseFolder(codebase), AppDomain.CurrentDomain.BaseDirectory })
-            {
-                foreach (string extension in new[] { ".dll", ".exe" })
-                {
-                    string file = string.IsNullOrEmpty(folder) ? null : Path.Combine(folder, assemblyName + extension);
-                    if (file != null && File.Exists(file))
-                    {
-                        return Assembly.LoadFrom(file);
-                    }
-                }
-            }
-            return null;
+            string codebaseFolder = CodebaseFolder(codebase);
+            string programFolder = AppDomain.CurrentDomain.BaseDirectory;
+            return Sage.Configuration.LibraryManager.LoadFromFolders(string.IsNullOrEmpty(codebaseFolder) ? new[] { programFolder } : new[] { codebaseFolder, programFolder }, assemblyName);
         }
 
         private static string CodebaseFolder(string codebase)

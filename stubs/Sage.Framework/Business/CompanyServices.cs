@@ -54,11 +54,9 @@ namespace Sage.Business.Security
 {
     public class CompanySecurityRole
     {
-        private readonly ISession _session;
-
+        /// <param name="session">The stand-in's rules need no session.</param>
         public CompanySecurityRole(ISession session)
         {
-            _session = session;
         }
 
         public bool CompanyRoleExists(string company, string folder)

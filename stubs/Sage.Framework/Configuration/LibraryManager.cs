@@ -63,8 +63,13 @@ namespace Sage.Configuration
 
         private static Assembly OnAssemblyResolve(object sender, ResolveEventArgs args)
         {
-            string name = new AssemblyName(args.Name).Name;
-            foreach (string folder in ResolveDirectories)
+            return LoadFromFolders(ResolveDirectories, new AssemblyName(args.Name).Name);
+        }
+
+        /// <summary>Loads name.dll or name.exe from the first folder holding one; null when none does.</summary>
+        internal static Assembly LoadFromFolders(IEnumerable<string> folders, string name)
+        {
+            foreach (string folder in folders)
             {
                 foreach (string extension in new[] { ".dll", ".exe" })
                 {

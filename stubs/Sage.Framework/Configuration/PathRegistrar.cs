@@ -57,10 +57,10 @@ namespace Sage.Configuration
                 string rest = url.Substring(ProgramPathPrefix.Length);
                 int split = rest.IndexOfAny(new[] { '\\', '/' });
                 string key = split < 0 ? rest : rest.Substring(0, split);
-                string folder = IsRegistered(key) ? GetRegisteredPath(key) : Path.Combine(LibraryManager.Root, "Programs", key);
+                string folder = RegisteredPathOr(key, Path.Combine(LibraryManager.Root, "Programs", key));
                 return split < 0 ? folder : Append(folder, rest.Substring(split + 1));
             }
-            return IsRegistered(url) ? GetRegisteredPath(url) : url;
+            return RegisteredPathOr(url, url);
         }
 
         public static bool IsRegistered(string key)
@@ -70,8 +70,14 @@ namespace Sage.Configuration
 
         public static string GetRegisteredPath(string key)
         {
-            IKeyedValues paths = DataRegistry.CreateKeyedValueSet(DataScope.User, "Common", "PathRegistrar");
-            return paths.Contains("Paths", key) ? paths.GetValue("Paths", key) : null;
+            return DataRegistry.CreateKeyedValueSet(DataScope.User, "Common", "PathRegistrar").GetValue("Paths", key);
+        }
+
+        /// <summary>The registered path of key, else otherwise (one read of the store).</summary>
+        private static string RegisteredPathOr(string key, string otherwise)
+        {
+            string registered = GetRegisteredPath(key);
+            return string.IsNullOrEmpty(registered) ? otherwise : registered;
         }
 
         private static string Append(string folder, string rest)

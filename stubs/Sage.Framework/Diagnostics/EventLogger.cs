@@ -35,11 +35,6 @@ namespace Sage.Diagnostics
             set { _disabledForThisThread = !value; }
         }
 
-        private static string LogFile
-        {
-            get { return Path.Combine(Path.Combine(LibraryManager.Root, "Logs"), "EventLog.txt"); }
-        }
-
         public static void WriteMessage(string source, string message, MessageType type)
         {
             if (!IsLoggingEnabledForThisThread)
@@ -52,8 +47,9 @@ namespace Sage.Diagnostics
                 Trace.WriteLine(line);
                 lock (_lock)
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(LogFile));
-                    File.AppendAllText(LogFile, line + Environment.NewLine);
+                    string folder = Path.Combine(LibraryManager.Root, "Logs");
+                    Directory.CreateDirectory(folder);
+                    File.AppendAllText(Path.Combine(folder, "EventLog.txt"), line + Environment.NewLine);
                 }
             }
             catch (Exception)

@@ -67,8 +67,7 @@ namespace Sage.Messaging
                 }
                 catch (Exception ex)
                 {
-                    Exception inner = ex.InnerException ?? ex;
-                    responses.Append(new ErrorResponse(inner.Message).Xml);
+                    responses.Append(new ErrorResponse(ex.Message).Xml);
                 }
             }
             return responses.Append("</Responses>").ToString();

@@ -44,18 +44,17 @@ namespace Sage.Messaging
 
         public void RegisterMessageTargetDelegate(string messageId, object target, string methodName)
         {
-            MethodInfo method = FindTarget(target, methodName, typeof(void));
+            Action<string, object> method = (Action<string, object>)Delegate.CreateDelegate(typeof(Action<string, object>), target, FindTarget(target, methodName, typeof(void)));
             Register(messageId, delegate(string xml, object attachment)
             {
-                method.Invoke(target, new object[] { xml, attachment });
+                method(xml, attachment);
                 return null;
             });
         }
 
         public void RegisterMessageTargetWithReturnDelegate(string messageId, object target, string methodName)
         {
-            MethodInfo method = FindTarget(target, methodName, typeof(string));
-            Register(messageId, (xml, attachment) => (string)method.Invoke(target, new object[] { xml, attachment }));
+            Register(messageId, (MessageTarget)Delegate.CreateDelegate(typeof(MessageTarget), target, FindTarget(target, methodName, typeof(string))));
         }
 
         public void UnRegisterAll()

@@ -12,15 +12,14 @@ namespace Sage.Services
 {
     public class ProductManifest : IDisposable
     {
+        private readonly bool _installedOnly;
         private ArrayList _suites;
 
         /// <param name="installedOnly">true: products and modules with a removeDate are left out.</param>
         public ProductManifest(bool installedOnly)
         {
-            InstalledOnly = installedOnly;
+            _installedOnly = installedOnly;
         }
-
-        public bool InstalledOnly { get; private set; }
 
         public ArrayList Suites
         {
@@ -62,7 +61,7 @@ namespace Sage.Services
 
         private bool Included(XmlElement element)
         {
-            return !InstalledOnly || !element.HasAttribute("removeDate");
+            return !_installedOnly || !element.HasAttribute("removeDate");
         }
     }
 

@@ -60,11 +60,6 @@ namespace Sage.Xml
 
     public static class XmlStringEscape
     {
-        public static string Escape(string text)
-        {
-            return SecurityElement.Escape(text);
-        }
-
         public static string UnEscape(string text)
         {
             if (text == null)
@@ -89,12 +84,6 @@ namespace Sage.Xml
                 _order.Add(name);
             }
             _values[name] = value;
-        }
-
-        public object GetPropertyValue(string name)
-        {
-            object value;
-            return _values.TryGetValue(name, out value) ? value : null;
         }
 
         public string Xml

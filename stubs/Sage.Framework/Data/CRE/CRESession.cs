@@ -9,12 +9,10 @@ namespace Sage.Data.CRE
         internal CRESession(AccountingConnectionInfo info)
         {
             CompanyDataFolder = info == null ? string.Empty : info.DataFolder;
-            UserID = info == null ? string.Empty : info.UserID;
         }
 
         /// <summary>The company's data folder; empty when no company is open.</summary>
         public string CompanyDataFolder { get; private set; }
-        public string UserID { get; private set; }
     }
 
     public static class CRESessionFactory

@@ -20,19 +20,13 @@ namespace Sage.Data.CRE
     {
         public SystemConnectionInfo(string userID, string password)
         {
-            UserID = userID;
-            Password = password;
         }
-
-        public string UserID { get; private set; }
-        public string Password { get; private set; }
     }
 
     public static class CurrentConnectionInfo
     {
         private static readonly object _lock = new object();
         private static AccountingConnectionInfo _accounting;
-        private static SystemConnectionInfo _system;
 
         /// <summary>The current company connection, or null before one is set.</summary>
         public static AccountingConnectionInfo AccountingInfo
@@ -40,19 +34,14 @@ namespace Sage.Data.CRE
             get { lock (_lock) { return _accounting; } }
         }
 
-        public static SystemConnectionInfo SystemInfo
-        {
-            get { lock (_lock) { return _system; } }
-        }
-
         public static void SetAccountingInfo(AccountingConnectionInfo info)
         {
             lock (_lock) { _accounting = info; }
         }
 
+        /// <summary>Nothing in this code base reads the system connection back, so the stand-in keeps none.</summary>
         public static void SetSystemInfo(SystemConnectionInfo info)
         {
-            lock (_lock) { _system = info; }
         }
     }
 }

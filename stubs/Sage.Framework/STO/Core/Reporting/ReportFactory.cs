@@ -19,14 +19,11 @@ namespace Sage.STO.Core.Reporting
         }
     }
 
-    /// <summary>The report file version the stand-ins write and read.</summary>
-    public static class ReportFileFormat
-    {
-        public const int CurrentVersion = 2;
-    }
-
     internal class FileReport : IReport
     {
+        /// <summary>The report file version the stand-ins read.</summary>
+        private const int CurrentVersion = 2;
+
         public IEnumerable<IParameterFieldDefinition> ParameterFieldDefinitions
         {
             get { return Enumerable.Empty<IParameterFieldDefinition>(); }
@@ -67,7 +64,7 @@ namespace Sage.STO.Core.Reporting
                 throw new InvalidDataException(string.Format("{0} is not a report file.", reportFilename));
             }
             int version;
-            return !int.TryParse((string)root.Attribute("Version"), out version) || version < ReportFileFormat.CurrentVersion;
+            return !int.TryParse((string)root.Attribute("Version"), out version) || version < CurrentVersion;
         }
 
         private static bool SameFolder(string first, string second)
