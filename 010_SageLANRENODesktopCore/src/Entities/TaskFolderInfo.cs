@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using Sage.LANRENO.Desktop.Core.Helpers;
 using Sage.UI.AppShell;
 
 namespace Sage.LANRENO.Desktop.Core.Entities
@@ -22,11 +23,7 @@ namespace Sage.LANRENO.Desktop.Core.Entities
 
         public TaskFolderInfo(ITaskFolder folder)
         {
-            if (folder == null)
-            {
-                throw new ArgumentNullException("folder");
-            }
-
+            ValidateParameter.IsNotNull(folder, "folder");
             _folder = folder;
         }
 

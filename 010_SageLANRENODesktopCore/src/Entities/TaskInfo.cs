@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Sage.LANRENO.Desktop.Core.Helpers;
 using Sage.UI.AppShell;
 
 namespace Sage.LANRENO.Desktop.Core.Entities
@@ -14,11 +15,7 @@ namespace Sage.LANRENO.Desktop.Core.Entities
 
         public TaskInfo(ITask task)
         {
-            if (task == null)
-            {
-                throw new ArgumentNullException("task");
-            }
-
+            ValidateParameter.IsNotNull(task, "task");
             SourceTask = task;
         }
 

@@ -13,11 +13,9 @@ namespace Sage.Windows.Forms.ActivitySecurity.STO
 {
     public static class DefaultSecurityManager
     {
-        public static IAppShell AppShell { get; private set; }
-
+        /// <summary>The checks need nothing from the shell.</summary>
         public static void Initialize(IAppShell appShell)
         {
-            AppShell = appShell;
         }
 
         public static bool Login(string encodedUserId, string encodedPassword)

@@ -136,10 +136,8 @@ namespace Sage.UI.AppShell
             }
         }
 
-        public virtual void SaveDesktop()
-        {
-            SaveDesktop(CurrentConfigFile);
-        }
+        /// <summary>Saves the current layout; the derived class picks the file.</summary>
+        public abstract void SaveDesktop();
 
         /// <summary>Writes the current layout, with its options brought up to date, and makes it the current file.</summary>
         public virtual void SaveDesktop(string fileName)

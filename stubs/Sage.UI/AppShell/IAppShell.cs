@@ -3,7 +3,6 @@
 // the load-cancel exception, the title event, the status bar and the shell's icon list.
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using Sage.Messaging;
 using Sage.Reflection;
 
@@ -44,32 +43,24 @@ namespace Sage.UI.AppShell
 
     public interface IImageManager
     {
-        /// <summary>Stores a copy of the icon under key and returns its index in the shell's image list.</summary>
+        /// <summary>Returns the index of key in the shell's image list, adding it first when it is new.</summary>
         int AddIconToImageList(string key, IntPtr iconHandle);
     }
 
+    /// <summary>Nothing here draws the icons, so only the keys are kept.</summary>
     public class ImageManager : IImageManager
     {
         private readonly List<string> _keys = new List<string>();
-        private readonly List<Icon> _icons = new List<Icon>();
 
         public int AddIconToImageList(string key, IntPtr iconHandle)
         {
-            Icon icon = (Icon)Icon.FromHandle(iconHandle).Clone();
             int index = _keys.IndexOf(key);
             if (index >= 0)
             {
-                _icons[index] = icon;
                 return index;
             }
             _keys.Add(key);
-            _icons.Add(icon);
-            return _icons.Count - 1;
-        }
-
-        public Icon this[int index]
-        {
-            get { return _icons[index]; }
+            return _keys.Count - 1;
         }
     }
 

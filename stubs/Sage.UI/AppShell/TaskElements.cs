@@ -98,12 +98,11 @@ namespace Sage.UI.AppShell
     /// <summary>A folder of task elements; from XML it reads the TaskInfo attributes ID, Name and Visible.</summary>
     public class TaskFolder : ITaskFolder
     {
-        private ITaskElements _subElements = new TaskElements();
-
         public TaskFolder()
         {
             Visible = true;
             Enabled = true;
+            SubElements = new TaskElements();
         }
 
         public string ID { get; set; }
@@ -112,19 +111,7 @@ namespace Sage.UI.AppShell
         public bool Enabled { get; set; }
         public bool IsTopLevelMenuItemFolder { get; set; }
 
-        public ITaskElements SubElements
-        {
-            get { return _subElements; }
-            protected set
-            {
-                _subElements = value;
-                EventHandler handler = FolderContentsChanged;
-                if (handler != null)
-                {
-                    handler(this, EventArgs.Empty);
-                }
-            }
-        }
+        public ITaskElements SubElements { get; protected set; }
 
         public event EventHandler FolderContentsChanged;
 
@@ -150,11 +137,9 @@ namespace Sage.UI.AppShell
             SubElements = elements ?? new TaskElements();
         }
 
+        /// <summary>The folder needs nothing from the shell.</summary>
         public void Initialize(IAppShell appShell)
         {
-            AppShell = appShell;
         }
-
-        public IAppShell AppShell { get; private set; }
     }
 }

@@ -119,11 +119,9 @@ namespace Sage.UI.AppShell
     /// <summary>Per-user settings of applications hosted by the shell.</summary>
     public class HostedAppSettings
     {
-        private readonly IAppShell _appShell;
-
+        /// <param name="appShell">The shell; this stand-in does not need it (the settings are per user).</param>
         public HostedAppSettings(IAppShell appShell)
         {
-            _appShell = appShell;
         }
 
         /// <summary>Folder of the last report opened; the user's documents folder before any.</summary>

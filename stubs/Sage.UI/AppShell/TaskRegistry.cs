@@ -90,11 +90,6 @@ namespace Sage.UI.AppShell
             _instances = instances;
         }
 
-        public int Count
-        {
-            get { return _instances.Count; }
-        }
-
         public ITaskInstance this[int index]
         {
             get { return _instances[index]; }

@@ -1,6 +1,6 @@
 // Stand-in for the application services of the maker's UI library (Sage.ApplicationServices.UI):
-// status presenters (where start-up progress text goes) and the custom-description utility,
-// which follows the shell's current data folder.
+// status presenters (where start-up progress text goes) and the custom-description utility
+// (nothing here reads custom descriptions, so it keeps no data connection).
 using Sage.UI.AppShell;
 
 namespace Sage.ApplicationServices.UI
@@ -18,24 +18,14 @@ namespace Sage.ApplicationServices.UI
         }
     }
 
-    /// <summary>Custom field and report descriptions are read from the shell's current data folder.</summary>
     public class CustomDescriptionUtility
     {
-        private readonly IAppShell _appShell;
-
         public CustomDescriptionUtility(IAppShell appShell)
         {
-            _appShell = appShell;
-            ResetDataConnection();
         }
-
-        /// <summary>The data folder the descriptions come from ("&lt;shell ID&gt;DataFolder" in the shell's data store).</summary>
-        public string DataFolder { get; private set; }
 
         public void ResetDataConnection()
         {
-            string key = _appShell.ID + "DataFolder";
-            DataFolder = _appShell.GlobalDataStore.Contains(key) ? (string)_appShell.GlobalDataStore.GetData(key) : null;
         }
     }
 }
