@@ -27,9 +27,6 @@ namespace Sage.LANRENO.Desktop.Windows
         private const string HelpFile = "SageDesktop.chm";
         private const string DesktopConfigExtension = ".dskx";
 
-        private string baseApplicationConfig;
-        private string baseExtensionConfig;
-
         public MainWindow(MainWindowViewModel viewModel)
         {
             if (viewModel == null)
@@ -215,10 +212,9 @@ namespace Sage.LANRENO.Desktop.Windows
             MessageBox.Show(this, text, Properties.Resources.AboutTitle, MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
+        /// <summary>The window reads neither configuration name, so nothing is kept.</summary>
         public void InitConfigValues(string baseApplicationConfig, string baseExtensionConfig)
         {
-            this.baseApplicationConfig = baseApplicationConfig;
-            this.baseExtensionConfig = baseExtensionConfig;
         }
 
         #endregion

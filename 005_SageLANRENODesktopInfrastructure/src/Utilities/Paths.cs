@@ -58,7 +58,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure
 
             public string SystemFolder
             {
-                get { return PathRegistrar.ResolveUrl("tspath://Accounting.System"); }
+                get { return AccountingPaths.SystemFolder; }
             }
 
             public string ApplicationDataFolder

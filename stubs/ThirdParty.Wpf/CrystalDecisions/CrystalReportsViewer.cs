@@ -31,7 +31,7 @@ namespace CrystalDecisions.Wpf
         }
 
         /// <summary>The text the viewer shows for a report.</summary>
-        public static string Render(ReportDocument document)
+        private static string Render(ReportDocument document)
         {
             var text = new StringBuilder();
             text.AppendLine(document.SummaryInfo.ReportTitle);

@@ -21,7 +21,7 @@ using CrystalDecisions.Shared;
 
 namespace CrystalDecisions.CrystalReports.Engine
 {
-    public class ReportDocument : IDisposable
+    public class ReportDocument
     {
         public ReportDocument()
         {
@@ -30,7 +30,6 @@ namespace CrystalDecisions.CrystalReports.Engine
             SummaryInfo = new SummaryInfo();
         }
 
-        public string FileName { get; private set; }
         public DataDefinition DataDefinition { get; private set; }
         public Database Database { get; private set; }
         public SummaryInfo SummaryInfo { get; private set; }
@@ -49,17 +48,6 @@ namespace CrystalDecisions.CrystalReports.Engine
             DataDefinition.FormulaFields.AddRange(root.Elements("Formula").Select(f => new FormulaFieldDefinition((string)f.Attribute("Name"), f.Value)));
             DataDefinition.ParameterFields.Clear();
             DataDefinition.ParameterFields.AddRange(root.Elements("Parameter").Select(ReadParameter));
-            FileName = filename;
-        }
-
-        public void Close()
-        {
-            FileName = null;
-        }
-
-        public void Dispose()
-        {
-            Close();
         }
 
         private static ParameterFieldDefinition ReadParameter(XElement element)

@@ -57,11 +57,6 @@ namespace CrystalDecisions.Shared
             get { return _values.Count; }
         }
 
-        public ParameterValue this[int index]
-        {
-            get { return _values[index]; }
-        }
-
         public void Add(ParameterValue value)
         {
             _values.Add(value);

@@ -26,7 +26,6 @@ namespace Sage.Business.Reporting
         public ReportFormulas Formulas { get; private set; }
         /// <summary>The data folder given to Configure.</summary>
         public string DataFolder { get; private set; }
-        public bool UseSQLConnection { get; private set; }
 
         public void Load(string reportFilename)
         {
@@ -41,7 +40,6 @@ namespace Sage.Business.Reporting
         public void Configure(string dataFolder, string userID, string password, bool promptForLogOn, bool useSQLConnection, bool showProgress, bool saveData)
         {
             DataFolder = dataFolder;
-            UseSQLConnection = useSQLConnection;
             foreach (Table table in Document.Database.Tables)
             {
                 string[] selection = ReadSelection(table);
@@ -102,7 +100,7 @@ namespace Sage.Business.Reporting
 
         public void Dispose()
         {
-            Document.Close();
+            // The stand-in's document reads the report file whole in Load and holds nothing open.
         }
 
         private string[] ReadSelection(Table table)

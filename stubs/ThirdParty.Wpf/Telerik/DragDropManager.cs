@@ -55,16 +55,12 @@ namespace Telerik.Windows.DragDrop
         }
     }
 
-    public class DragDropCompletedEventArgs : RoutedEventArgs
+    public class DragDropCompletedEventArgs : DragEventArgs
     {
         public DragDropCompletedEventArgs(RoutedEvent routedEvent, object data)
-            : base(routedEvent)
+            : base(routedEvent, data)
         {
-            Data = data;
         }
-
-        /// <summary>The dragged data object.</summary>
-        public object Data { get; private set; }
 
         protected override void InvokeEventHandler(Delegate genericHandler, object genericTarget)
         {

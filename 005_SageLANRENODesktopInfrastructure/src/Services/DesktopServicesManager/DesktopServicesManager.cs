@@ -201,9 +201,10 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
                 var parts = new List<string>();
                 parts.Add(_applicationManager == null || string.IsNullOrEmpty(_applicationManager.Name) ? Strings.DesktopTitle : _applicationManager.Name);
                 var dataFolderKey = ID + "DataFolder";
-                if (GlobalDataStore.Contains(dataFolderKey) && !string.IsNullOrEmpty(GlobalDataStore.GetData(dataFolderKey) as string))
+                var dataFolder = GlobalDataStore.Contains(dataFolderKey) ? GlobalDataStore.GetData(dataFolderKey) as string : null;
+                if (!string.IsNullOrEmpty(dataFolder))
                 {
-                    parts.Add((string)GlobalDataStore.GetData(dataFolderKey));
+                    parts.Add(dataFolder);
                 }
 
                 if (_applicationManager != null && !string.IsNullOrEmpty(ConfigurationService.CurrentConfigFile))
