@@ -10,6 +10,10 @@ using Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager;
 using Sage.LANRENO.Desktop.Infrastructure.Services.TaskServices;
 using Sage.LANRENO.Desktop.ViewModels.ViewModels;
 using Sage.LANRENO.SetupInfrastructure.Services;
+using Sage.LANRENO.Shell;
+using Sage.LANRENO.Shell.Interfaces;
+using Sage.LANRENO.Shell.Interfaces.Services;
+using Sage.LANRENO.Shell.Services;
 using Sage.Messaging;
 using Sage.UI.AppShell;
 using Unity;
@@ -43,6 +47,9 @@ namespace Sage.LANRENO.Desktop
             container.RegisterSingleton<ITaskService, TaskService>();
             container.RegisterType<IDesktopInitializationService, DesktopInitializationService>();
             container.RegisterType<ITaskInfoService, TaskInfoService>();
+            // The report tabs' view models resolve these; web and report tabs run in the plug-in host.
+            container.RegisterType<ICrystalReportService, CrystalReportService>();
+            container.RegisterType<IPluginHostProxy, PluginHostProxy>();
 
             // The services manager is the shell: its task registry and data store serve the view models.
             var servicesManager = new DesktopServicesManager(container);
@@ -60,6 +67,13 @@ namespace Sage.LANRENO.Desktop
             // Tasks open their windows as tabs through the shell.
             servicesManager.ContentWindows = contentViewModel;
             MainWindow = mainWindow;
+            // An error no caller handles, such as a report tab refused for want of an open company,
+            // is logged and shown, and the desktop goes on.
+            DispatcherUnhandledException += (sender, args) =>
+            {
+                mainWindow.HandleException(args.Exception);
+                args.Handled = true;
+            };
             mainWindow.Show();
 
             await mainViewModel.InitializeAsync();

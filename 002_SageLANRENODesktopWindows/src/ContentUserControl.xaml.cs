@@ -23,6 +23,9 @@ using Telerik.Windows.Controls;
 using Sage.LANRENO.Desktop.Infrastructure.Commands;
 using System.Windows.Controls.Primitives;
 using System.Diagnostics.CodeAnalysis;
+using Sage.LANRENO.Desktop.Infrastructure.Interfaces.Service_Interfaces;
+using Sage.LANRENO.Shell;
+using Unity;
 
 
 namespace Sage.LANRENO.Desktop.Windows
@@ -121,7 +124,7 @@ namespace Sage.LANRENO.Desktop.Windows
 				foreach (var taskTabViewModel in ViewModel.Tabs)
 				{
 					var settings = taskTabViewModel.Window as ISettings;
-					if (settings != null && taskTabViewModel.Window is ProxyWebBrowserContentWindow)
+					if (settings != null && taskTabViewModel.Window is WebBrowserContentWindow)
 					{
 						// This replaces the window's whole settings XML, and only web browser tabs
 						// receive it.
@@ -167,6 +170,8 @@ namespace Sage.LANRENO.Desktop.Windows
 				throw new ArgumentNullException("task");
 			if (window == null)
 				throw new ArgumentNullException("window");
+
+			window = CreatePluginWindow(window);
 
 			// Saved settings come from the referenced task, but the tab title still starts from
 			// the reference's own ShortName.
@@ -229,6 +234,27 @@ namespace Sage.LANRENO.Desktop.Windows
 			UpdateContentWindowOverlayRegion();
 		}
 
+		/// <summary>
+		/// Web pages and Crystal reports run as plug-ins in the plug-in host: their tab shows the
+		/// plug-in's window, made from the address or report file of the window the task made. A report
+		/// opens on the company that the shell's data store holds; the other windows are kept.
+		/// </summary>
+		private IContentWindow CreatePluginWindow(IContentWindow window)
+		{
+			var webWindow = window as ProxyWebBrowserContentWindow;
+			if (webWindow != null)
+				return new WebBrowserContentWindow(webWindow.ID, webWindow.URL, webWindow.HomeURL);
+
+			var reportWindow = window as CrystalReportViewerWindow;
+			if (reportWindow == null)
+				return window;
+
+			var container = ViewModel.MainVM.Container;
+			var shell = container.Resolve<IDesktopServicesManager>();
+			Func<string, string> shellData = key => shell.GlobalDataStore.Contains(shell.ID + key) ? (string)shell.GlobalDataStore.GetData(shell.ID + key) : null;
+			return new ReportContentWindow(reportWindow.ID, container, shellData("DataFolder"), shellData("UserID"), shellData("Password"),
+				reportWindow.ReportFile, shell.CrystalReportsFromContentPaneAllowed);
+		}
 
 		public void ShowWindowAt(int nIndex)
 		{

@@ -189,6 +189,8 @@ namespace Sage.LANRENO.Desktop.Windows
                 return false;
             }
             configurationService.DefaultWebPage = inputBox.Value;
+            // Open web tabs take the new default page as their home page.
+            ContentUserControl.SetWebPageHomeURL(inputBox.Value);
             return true;
         }
 

@@ -54,17 +54,8 @@ namespace Sage.LANRENO.Shell
 
         private void ViewModel_OpenRangesWindowEvent(object sender, OpenRangesWindowEventArguments args)
         {
-            RangesWindow window;
-            try
-            {
-                window = new RangesWindow(args);
-            }
-            catch (Exception ex)
-            {
-                // The rows are read from the source data file here.
-                ShowFileError(ex.Message, Properties.Resources.DataFile);
-                return;
-            }
+            // The rows were read from the source data file before the event was raised.
+            var window = new RangesWindow(args);
             if (window.ShowDialog() == true)
             {
                 ViewModel.SetParameterValues(args.ParameterFieldName, window.SelectedIDs);

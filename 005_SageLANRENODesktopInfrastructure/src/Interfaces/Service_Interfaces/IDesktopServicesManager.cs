@@ -36,6 +36,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Interfaces.Service_Interfaces
         bool ManageFavoritesAllowed { get; }
         bool NewCompanyFolderAllowed { get; }
         bool OpenCompanyFolderAllowed { get; }
+        bool CrystalReportsFromContentPaneAllowed { get; }
         bool UserPrefersDisabled { get; }
         string DesktopTitle { get; }
         IConfigurationService ConfigurationService { get; set; }

@@ -185,6 +185,11 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
             get { return _applicationManager != null && _applicationManager.OpenCompanyFolderAllowed; }
         }
 
+        public bool CrystalReportsFromContentPaneAllowed
+        {
+            get { return _applicationManager != null && _applicationManager.CrystalReportsFromContentPaneAllowed; }
+        }
+
         public bool UserPrefersDisabled
         {
             get { return _applicationManager != null && _applicationManager.UserPrefersDisabled; }
