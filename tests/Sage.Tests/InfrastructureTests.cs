@@ -93,18 +93,21 @@ namespace Sage.Tests
         }
 
         [Fact]
-        public void ConfigurationService_AppliesRegisteredUpdatersOnLoad()
+        public void ConfigurationService_AppliesEachRegisteredUpdaterOncePerLayout()
         {
             var updaterFile = Path.Combine(Root, "Updater.xml");
-            File.WriteAllText(updaterFile, "<Root><Component ActivationType='DOT_NET' Assembly='Sage.Tests' Type='Sage.Tests.RenameGroupUpdater'/></Root>");
-            DesktopRegistrar.GetRegistrar("ConfigurationUpdaters").RegisterExtension("Rename", updaterFile);
+            File.WriteAllText(updaterFile, "<Root><Component ActivationType='DOT_NET' Assembly='Sage.Tests' Type='Sage.Tests.AddGroupUpdater'/></Root>");
+            DesktopRegistrar.GetRegistrar("ConfigurationUpdaters").RegisterExtension("AddGroup", updaterFile);
             var file = Path.Combine(Root, "Old.dskx");
             File.WriteAllText(file, "<Tasks><Group Name='Old'/></Tasks>");
 
             Shell.ConfigurationService.LoadDesktop(file);
+            Assert.Equal(new[] { "Old", "Added" }, Shell.ConfigurationService.FavoritesEntities.FavoritesGroups.Select(g => g.Name));
+            Assert.Contains("Name=\"Added\"", File.ReadAllText(file));
 
-            Assert.Equal("New", Shell.ConfigurationService.FavoritesEntities.FavoritesGroups.Single().Name);
-            Assert.Contains("Name=\"New\"", File.ReadAllText(file));
+            // The saved layout records the update, so loading it again does not repeat it.
+            Shell.ConfigurationService.LoadDesktop(file);
+            Assert.Equal(new[] { "Old", "Added" }, Shell.ConfigurationService.FavoritesEntities.FavoritesGroups.Select(g => g.Name));
         }
 
         [Fact]
@@ -172,14 +175,14 @@ namespace Sage.Tests
         }
     }
 
-    /// <summary>A configuration updater as an updater file names it: renames the group "Old" to "New".</summary>
-    public class RenameGroupUpdater : IConfigUpdateProvider
+    /// <summary>A configuration updater as an updater file names it: adds the group "Added".</summary>
+    public class AddGroupUpdater : IConfigUpdateProvider
     {
         public string UpdatedConfig { get; private set; }
 
         public bool Update(string configXml)
         {
-            UpdatedConfig = configXml.Replace("Name='Old'", "Name='New'");
+            UpdatedConfig = configXml.Replace("</Tasks>", "<Group Name='Added'/></Tasks>");
             return UpdatedConfig != configXml;
         }
     }

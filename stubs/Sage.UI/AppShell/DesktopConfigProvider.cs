@@ -1,6 +1,8 @@
 // Stand-in for the desktop layout provider base of the maker's UI library (Sage.UI.AppShell):
 // picks, reads and writes the desktop layout file (.dskx). The maker's files are encrypted; this
-// stand-in stores the layout text as it is. The derived class supplies the layout rules.
+// stand-in stores the layout text as it is, with the keys of the configuration updaters already
+// applied to it in <UpdateHistory><Update Key="…"/></UpdateHistory> under the root element. The
+// derived class supplies the layout rules.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +19,7 @@ namespace Sage.UI.AppShell
 
     public abstract class DesktopConfigProvider : IDesktopConfigProvider
     {
+        private const string UpdateHistoryElement = "UpdateHistory";
         protected IAppShell _appshell;
         protected string _currentConfigFile;
         /// <summary>Latest layout text, used instead of the layout built from memory until a save.</summary>
@@ -122,10 +125,16 @@ namespace Sage.UI.AppShell
             DoesConfigExist = true;
         }
 
-        /// <summary>Starts the update history of a newly read layout: the layout text records none.</summary>
+        /// <summary>Takes the update history that the layout text records.</summary>
         public void GetPastUpdates(string configContents)
         {
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(configContents);
             _updateHistory.Clear();
+            foreach (XmlElement update in document.DocumentElement.SelectNodes(UpdateHistoryElement + "/Update"))
+            {
+                _updateHistory[update.GetAttribute("Key")] = null;
+            }
         }
 
         public void SaveCurrentConfigFolder()
@@ -154,14 +163,31 @@ namespace Sage.UI.AppShell
             return File.ReadAllText(fileName);
         }
 
-        public static void WriteEncryptedDataToFile(string fileName, string data)
+        /// <summary>Writes a layout file, recording the current update history in it.</summary>
+        public void WriteEncryptedDataToFile(string fileName, string data)
         {
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(data);
+            XmlElement history = document.CreateElement(UpdateHistoryElement);
+            foreach (string key in _updateHistory.Keys)
+            {
+                XmlElement update = document.CreateElement("Update");
+                update.SetAttribute("Key", key);
+                history.AppendChild(update);
+            }
+            XmlNode recorded = document.DocumentElement.SelectSingleNode(UpdateHistoryElement);
+            if (recorded != null)
+            {
+                document.DocumentElement.RemoveChild(recorded);
+            }
+            document.DocumentElement.AppendChild(history);
+
             string folder = Path.GetDirectoryName(fileName);
             if (!string.IsNullOrEmpty(folder))
             {
                 Directory.CreateDirectory(folder);
             }
-            File.WriteAllText(fileName, data);
+            File.WriteAllText(fileName, document.OuterXml);
         }
 
         protected virtual string ProcessLoadedConfig(string fileName, string configContents)
