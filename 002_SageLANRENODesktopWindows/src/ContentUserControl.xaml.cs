@@ -236,20 +236,22 @@ namespace Sage.LANRENO.Desktop.Windows
 
 		/// <summary>
 		/// Web pages and Crystal reports run as plug-ins in the plug-in host: their tab shows the
-		/// plug-in's window, made from the address or report file of the window the task made. A report
+		/// plug-in's window, made from the address or report file of the window the task made. A web page
+		/// without a home URL of its own takes the layout's default web page as its home; a report
 		/// opens on the company that the shell's data store holds; the other windows are kept.
 		/// </summary>
 		private IContentWindow CreatePluginWindow(IContentWindow window)
 		{
+			var container = ViewModel.MainVM.Container;
 			var webWindow = window as ProxyWebBrowserContentWindow;
 			if (webWindow != null)
-				return new WebBrowserContentWindow(webWindow.ID, webWindow.URL, webWindow.HomeURL);
+				return new WebBrowserContentWindow(webWindow.ID, webWindow.URL,
+					string.IsNullOrEmpty(webWindow.HomeURL) ? container.Resolve<IConfigurationService>().DefaultWebPage : webWindow.HomeURL);
 
 			var reportWindow = window as CrystalReportViewerWindow;
 			if (reportWindow == null)
 				return window;
 
-			var container = ViewModel.MainVM.Container;
 			var shell = container.Resolve<IDesktopServicesManager>();
 			Func<string, string> shellData = key => shell.GlobalDataStore.Contains(shell.ID + key) ? (string)shell.GlobalDataStore.GetData(shell.ID + key) : null;
 			return new ReportContentWindow(reportWindow.ID, container, shellData("DataFolder"), shellData("UserID"), shellData("Password"),
