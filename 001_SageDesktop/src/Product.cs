@@ -58,9 +58,9 @@ namespace Sage.Desktop
             // Cleared first so a reused Product instance does not keep modules from its previous
             // load.
             this.Modules.Clear();
-            // The "//Module" path searches the whole document rather than this node's children, so
-            // with several products every module in the document is loaded into each.
-            foreach (XmlNode node in productNode.SelectNodes(@"//Module"))
+            // Only this product's own Module children are loaded, also when the document holds
+            // several products.
+            foreach (XmlNode node in productNode.SelectNodes(@"Module"))
             {
                 this.Modules.Add(new Module((XmlElement)node));
             }

@@ -127,9 +127,9 @@ namespace Sage.Desktop
                 product.Modules.Add(module);
                                 
                 ActiveProducts.SetValue(PRODUCTS_ELEMENT_NAME, productID, product.Xml);
-                // Counts are keyed by module id alone, so the same id under two products shares
-                // one count.
-                IncrementReferenceCount(_moduleReferenceDataPath, moduleID);
+                // Counts are kept per product, so the same id under two products has a count in
+                // each.
+                IncrementReferenceCount(_moduleReferenceDataPath + "\\" + productID, moduleID);
                 FireModuleRegistered(moduleID);
             }
         }
@@ -156,10 +156,11 @@ namespace Sage.Desktop
                     //No more references, remove the product from the available products list.
                     ActiveProducts.RemoveKey(PRODUCTS_ELEMENT_NAME, productID);
 
-                    // Each module goes to history with the product's removal time, but its
-                    // reference count is left as it is.
+                    // Each module goes to history with the product's removal time, and its
+                    // reference count goes with it.
                     foreach (IModule module in product.Modules)
                     {
+                        ActiveProducts.RemoveKey(_moduleReferenceDataPath + "\\" + productID, module.Id);
                         //mark the modules as removed from the system and add them to the Historic Products list.
                         module.RemoveDate = DateTime.Now;
                         HistoricProducts.SetValue(MODULES_ELEMENT_NAME, module.Id, module.Xml);
@@ -194,7 +195,7 @@ namespace Sage.Desktop
 
                 // The module was already found by IsModuleRegistered, so Find does not return null
                 // here.
-                int value = DecrementReferenceCount(_moduleReferenceDataPath, moduleID);                
+                int value = DecrementReferenceCount(_moduleReferenceDataPath + "\\" + productID, moduleID);                
 
                 if (value == 0)
                 {

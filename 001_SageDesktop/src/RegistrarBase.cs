@@ -68,7 +68,8 @@ namespace Sage.Desktop
         {
             IExtensionSet[] retVal = null;
             IKeyedValues kvs = DataRegistry.CreateKeyedValueSet(DataScope.LocalMachine, _applicationPath, _dataTable);
-            IKeyValueSet[] keyValues = kvs.GetAllKeyValueSets(DataPath);
+            // Keys reserved without a value (RegisterKey) are not extensions and are passed over.
+            IKeyValueSet[] keyValues = kvs.GetAllKeyValueSets(DataPath).Where(keyValue => !string.IsNullOrEmpty(keyValue.Value)).ToArray();
 
             // Sized to the table's count, so an empty path gives an empty array, never null.
             retVal = new IExtensionSet[keyValues.Length];
@@ -77,8 +78,8 @@ namespace Sage.Desktop
             {
                 for (int i = 0; i < keyValues.Length; i++)
                 {
-                    // Each stored entry must have a non-empty key and value, or ExtensionSet
-                    // throws and the whole call fails.
+                    // Each listed entry has a value; an empty key would still make ExtensionSet
+                    // throw and the whole call fail.
                     retVal[i] = new ExtensionSet(keyValues[i].Key, keyValues[i].Value);
                 }
             }

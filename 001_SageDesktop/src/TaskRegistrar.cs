@@ -64,12 +64,18 @@ namespace Sage.Desktop
 			UpdateAuditTrail( key, AuditType.Addition );
 
 			ITaskRegistrar[] chainedHandlers = GetChainedHandlers();
-			for ( int i = 0; i < chainedHandlers.Length; i++ )
+			try
 			{
-				chainedHandlers[i].RegisterTasks( key, path, taskCategory );
-				// Each handler is released right after use; a handler that throws leaves the rest
-				// unreleased and uncalled.
-				Marshal.ReleaseComObject( chainedHandlers[i] );
+				for ( int i = 0; i < chainedHandlers.Length; i++ )
+				{
+					// A handler that throws leaves the rest uncalled.
+					chainedHandlers[i].RegisterTasks( key, path, taskCategory );
+				}
+			}
+			finally
+			{
+				// Every created handler is released, also when one of them throws.
+				Array.ForEach( chainedHandlers, handler => Marshal.ReleaseComObject( handler ) );
 			}
 		}
 
@@ -86,10 +92,16 @@ namespace Sage.Desktop
 			UpdateAuditTrail( key, AuditType.Deletion );
 
 			ITaskRegistrar[] chainedHandlers = GetChainedHandlers();
-			for ( int i = 0; i < chainedHandlers.Length; i++ )
+			try
 			{
-				chainedHandlers[i].UnRegisterTasks( key );
-				Marshal.ReleaseComObject( chainedHandlers[i] );
+				for ( int i = 0; i < chainedHandlers.Length; i++ )
+				{
+					chainedHandlers[i].UnRegisterTasks( key );
+				}
+			}
+			finally
+			{
+				Array.ForEach( chainedHandlers, handler => Marshal.ReleaseComObject( handler ) );
 			}
 		}
 
@@ -155,13 +167,19 @@ namespace Sage.Desktop
 			// Build existing configurations.
 			ITaskRegistrar registrar = CreateCOMHandler( progId );
 			ITaskInfoSet[] taskInfos = GetRegisteredTaskInfo();
-			foreach ( ITaskInfoSet taskInfo in taskInfos )
+			try
 			{
-				// Category here is the stored, mapped category, so the handler sees the desktop
-				// category rather than the installer's original one.
-				registrar.RegisterTasks( taskInfo.Key, taskInfo.Path, taskInfo.Category );
+				foreach ( ITaskInfoSet taskInfo in taskInfos )
+				{
+					// Category here is the stored, mapped category, so the handler sees the desktop
+					// category rather than the installer's original one.
+					registrar.RegisterTasks( taskInfo.Key, taskInfo.Path, taskInfo.Category );
+				}
 			}
-			Marshal.ReleaseComObject( registrar );
+			finally
+			{
+				Marshal.ReleaseComObject( registrar );
+			}
 		}
 
 		/// <summary>

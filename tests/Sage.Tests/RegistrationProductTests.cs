@@ -46,6 +46,12 @@ namespace Sage.Tests
             Assert.Equal(0, history.SelectNodes("Products/Product[@id='P1']/Module").Count);
             Assert.True(((XmlElement)history.SelectSingleNode("Products/Product[@id='P1']")).HasAttribute("removeDate"));
             Assert.True(((XmlElement)history.SelectSingleNode("Modules/Module[@id='M1']")).HasAttribute("removeDate"));
+
+            // Registered again after its product was removed, the module counts from one.
+            registrar.RegisterProduct("P1", "Accounts", "Info", "Customer", "1.2", "R1");
+            registrar.RegisterModule("P1", "M1", "Payroll", "2.0", "R2");
+            registrar.UnRegisterModule("P1", "M1");
+            Assert.False(registrar.IsModuleRegistered("P1", "M1"));
         }
 
         [Fact]

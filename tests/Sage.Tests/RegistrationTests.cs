@@ -41,6 +41,8 @@ namespace Sage.Tests
             // The desktop reads the same entries per user (ApplicationManager.AppDriverFiles).
             IKeyValueSet[] stored = DataRegistry.CreateKeyedValueSet(DataScope.User, @"Common Desktop\Extensions", "Extensions").GetAllKeyValueSets(storedPath);
             Assert.Equal(2, stored.Length);
+            // A key reserved without a value under the same path is not listed.
+            DataRegistry.CreateKeyedValueSet(DataScope.LocalMachine, @"Common Desktop\Extensions", "Extensions").CreateKey(storedPath, "Reserved");
 
             registrar.UnRegisterExtension("Ext1");
             registrar.UnRegisterExtension("Ext1");
