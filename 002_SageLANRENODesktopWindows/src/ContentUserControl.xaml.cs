@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Security;
 using System.Windows;
 using System.Windows.Forms.Integration;
 using System.Windows.Controls;
@@ -127,8 +128,8 @@ namespace Sage.LANRENO.Desktop.Windows
 					if (settings != null && taskTabViewModel.Window is WebBrowserContentWindow)
 					{
 						// This replaces the window's whole settings XML, and only web browser tabs
-						// receive it.
-						string strXml = string.Format(CultureInfo.InvariantCulture, @"<Settings><HomeURL>{0}</HomeURL></Settings>", strHomeURL);
+						// receive it. The URL is escaped, as it may hold '&' between query parameters.
+						string strXml = string.Format(CultureInfo.InvariantCulture, @"<Settings><HomeURL>{0}</HomeURL></Settings>", SecurityElement.Escape(strHomeURL));
 						settings.XML = strXml;
 					}
 				}

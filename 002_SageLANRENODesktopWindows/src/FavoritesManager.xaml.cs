@@ -174,11 +174,16 @@ namespace Sage.LANRENO.Desktop.Windows
         private async void OnOKButtonClick(object sender, RoutedEventArgs e)
         {
             // This is set before the save so that the Close() call after a successful save does
-            // not bring up the unsaved-changes prompt in OnWindowClosing.
+            // not bring up the unsaved-changes prompt in OnWindowClosing. A failed save clears it
+            // again, so closing the window another way still asks about the unsaved changes.
             CloseWithoutPrompt = true;
             if (await viewModel.SaveDataAsync())
             {
                 Close();
+            }
+            else
+            {
+                CloseWithoutPrompt = false;
             }
         }
 

@@ -35,6 +35,8 @@ namespace Sage.Tests
             Assert.Equal("Common Desktop", application.GetPropertyValue("VersionIndependentConfigPath"));
             Assert.Equal(ConfigLocator.ConfigurationFolder, application.BaseSharedConfigPath);
             Assert.Contains("Sage.Desktop.DesktopTaskProvider", (string)application.GetPropertyValue("CatalogProviderInfo"));
+            // Closed before any driver was loaded.
+            application.Dispose();
         }
 
         [Fact]

@@ -377,9 +377,10 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
             try
             {
                 base.SaveDesktop(fileName);
-                // Each call writes the whole configuration to the same file again. The report
-                // write comes last, and GetCurrentConfig returns the stored update text when one
-                // is set, so the last write decides what the file holds.
+                // Each call writes the whole configuration to the same file again, and the report
+                // write comes last. The stored update text is cleared first, so both writes are
+                // built from the objects in memory and the last one keeps the default web page.
+                this._updatedConfigContent = null;
                 WriteEncryptedDataToFile(fileName, this.SaveDefaultWebPage());
                 WriteEncryptedDataToFile(fileName, this.SaveDefaultCrystalReport());
                 this.UserModifiedConfig = false;
@@ -602,6 +603,10 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
             var taskListDocument = new XmlDocument();
             taskListDocument.LoadXml(xmlTaskList);
 
+            // This edits only the parsed document, before any task is made from it, so favourite,
+            // startup and default tasks all get the shared path as their Codebase.
+            ResolveCrystalViewerCodebases(taskListDocument);
+
             var factory = this._configurationRepository.CreateTaskFactory();
             factory.Initialize(this._appshell);
             foreach (XmlNode groupElement in taskListDocument.SelectNodes("//Tasks/Group"))
@@ -630,11 +635,6 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
 
                 this.FavoritesEntities.AddGroup(group);
             }
-
-            // This runs after the groups are built and edits only the parsed document. Startup and
-            // default tasks made from that document afterwards get the shared path as their
-            // Codebase.
-            ResolveCrystalViewerCodebases(taskListDocument);
 
             // Startup tasks are loaded before the defaults because the migration in
             // LoadDefaultOptions reads StartupTasks.

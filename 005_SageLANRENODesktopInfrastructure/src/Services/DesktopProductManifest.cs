@@ -39,7 +39,8 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
             {
                 // The check and the assignment are not atomic, so two threads reading at the same
                 // moment can each create a manifest, and one of them is never disposed.
-                if (_manifest == null) { _manifest = new ProductManifest(true); }
+                // A manifest created after Dispose is released by the next Dispose call.
+                if (_manifest == null) { _manifest = new ProductManifest(true); _disposeCount = 0; }
                 return _manifest.Suites;
             }
         }

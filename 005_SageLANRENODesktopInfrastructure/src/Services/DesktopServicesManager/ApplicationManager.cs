@@ -758,7 +758,9 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
                 return;
             }
 
-            ((IDisposable)_appDriver).Dispose();
+            // No main driver is held before LoadAppDrivers, and one set through InitializeAppDriver
+            // need not be disposable; the secondary drivers are disposed either way.
+            (_appDriver as IDisposable)?.Dispose();
 
             foreach (var driver in _secondaryAppDrivers)
             {
@@ -825,8 +827,11 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
             _baseSharedConfigPath = PathRegistrar.ResolveUrl(string.Format(CultureInfo.InvariantCulture, @"specialpath://librarymanager.SharedConfigLocation\{0}", XmlHelper.GetRequiredAttribute(node, BASE_CONFIG_PATH_ATTRIBUTE)));
             _baseUserConfigPath = PathRegistrar.ResolveUrl(string.Format(CultureInfo.InvariantCulture, @"specialpath://librarymanager.UserConfigLocation\{0}", XmlHelper.GetRequiredAttribute(node, BASE_CONFIG_PATH_ATTRIBUTE)));
 
-            // The optional attributes keep their field defaults when absent: ComponentsIdentifier
-            // stays "AppShell", Theme stays "Default", and CatalogName stays null.
+            // The optional attributes take their defaults when absent, also on a later Load:
+            // ComponentsIdentifier "AppShell", Theme "Default", and CatalogName null.
+            _componentsIdentifier = "AppShell";
+            _themeName = "Default";
+            CatalogName = null;
             if (XmlHelper.AttributeExists(node, _componentsIdentifierAttribute))
             {
                 _componentsIdentifier = XmlHelper.GetRequiredAttribute(node, _componentsIdentifierAttribute);

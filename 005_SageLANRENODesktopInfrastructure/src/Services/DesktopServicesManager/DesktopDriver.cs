@@ -307,6 +307,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
                     win.BringWindowToTop();
                 }
             }
+            process.Dispose();
         }
 
 

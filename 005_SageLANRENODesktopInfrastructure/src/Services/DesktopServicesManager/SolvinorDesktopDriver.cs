@@ -528,11 +528,16 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
             // zero or less, the inner loop is skipped and updates run back to back.
             var updateInterval = DesktopServicesManager.UpdateTaskInformationFileIntervalInMinutes;
             while (!appshell.IsClosing) {
-                if (CompanyInfoServices == null) {
-                    CompanyInfoServices = CreateCompanyInfoServicesInstance();
-                }
+                // A pass that fails, for example with no usable company session, is dropped; the
+                // next pass runs after the interval, so the thread never ends the desktop.
+                try {
+                    if (CompanyInfoServices == null) {
+                        CompanyInfoServices = CreateCompanyInfoServicesInstance();
+                    }
 
-                UpdateTaskInformation(appshell);
+                    UpdateTaskInformation(appshell);
+                } catch (Exception) {
+                }
 
                 // The wait is done in 1-second sleeps so that closing is noticed within about a
                 // second. For example, an interval of 5 gives 300 iterations, or about 5 minutes.
@@ -1170,12 +1175,14 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
 
             if (localMachine != null) {
                 currentVersion = PathUtils.Normalize(localMachine.GetValue("CurrentVersion", string.Empty) as string);
+                localMachine.Close();
             }
             // If the first key or CurrentVersion is missing, this opens the parent Accounting key
             // instead. RegistrationName is then read from there.
             localMachine = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Solvinor\OfficeInstalls\Accounting\" + currentVersion);
 
             var regName = localMachine == null ? string.Empty : localMachine.GetValue("RegistrationName", string.Empty) as string;
+            localMachine?.Close();
             // An empty name leaves the default value in place.
             if (!string.IsNullOrEmpty(regName)) {
                 data.RegistrationName = regName;

@@ -83,9 +83,8 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.TaskServices
             try
             {
                 // Scanning processes through WMI can be slow, so it runs on its own thread and
-                // this call returns at once; errors on that thread are caught inside the loop, not
-                // here.
-                var taskStartThread = new Thread(PrivateKillOrphanedChildProcesses);
+                // this call returns at once; errors on that thread are caught there, not here.
+                var taskStartThread = new Thread(() => { try { PrivateKillOrphanedChildProcesses(); } catch { } });
 
                 taskStartThread.Start();
             }
@@ -149,9 +148,8 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.TaskServices
 
             var webLinkTask = new WebLinkTask();
             webLinkTask.Initialize(AppShell, webPage);
-            // The short name is assigned to LongName and the long name to ShortName.
-            webLinkTask.LongName = shortName;
-            webLinkTask.ShortName = longName;
+            webLinkTask.LongName = longName;
+            webLinkTask.ShortName = shortName;
             webLinkTask.Execute();
         }
 
