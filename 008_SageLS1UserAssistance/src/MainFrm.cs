@@ -47,8 +47,8 @@ namespace Sage.LS1.UserAssistance
             // _configFileReader and sConfigFileName with the settings file.
             SetFormProperties();
 
-            // Two arguments open a help topic and three open search results. Any other count takes
-            // the else branch, which reads arg[1] and arg[2].
+            // Two arguments open a help topic and three open search results. More than three take
+            // the last branch, which reads arg[1] and arg[2]; the instance id alone opens no page.
             if (arg.Length == 2)
             {
                 userAssistCtrl.SetHelpTopicPage(arg[1],null); 
@@ -57,7 +57,7 @@ namespace Sage.LS1.UserAssistance
             {
                 userAssistCtrl.SetHelpResults(arg[1],arg[2]);
             }
-            else
+            else if (arg.Length > 3)
             {
                 userAssistCtrl.SetHelpTopicPage(arg[1], arg[2]); 
             }
@@ -71,6 +71,9 @@ namespace Sage.LS1.UserAssistance
             {
                 ReadFile();
             }
+            // Without a settings entry the designer size and position stay.
+            if (ConfigUserAssistProp == null)
+                return;
             int iHeight = Convert.ToInt32(ConfigUserAssistProp.FormHeight);
             int iWidth = Convert.ToInt32(ConfigUserAssistProp.FormWidth);
             Point p = new Point();

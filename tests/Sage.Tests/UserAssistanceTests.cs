@@ -76,6 +76,16 @@ namespace Sage.Tests
         }
 
         [Fact]
+        public void InstanceIdAloneWithAnEmptySettingsFileOpensTheWindow()
+        {
+            File.WriteAllText(Path.Combine(folder, "UAConfig.xml"), "<UserAssistance><Views/></UserAssistance>");
+            MainFrm form = Show("shell");
+            Assert.True(form.Visible);
+            Assert.Equal(string.Empty, Find<TextBox>(form, "topicView").Text);
+            form.Close();
+        }
+
+        [Fact]
         public void GeometryIsRestoredAndSavedOnClose()
         {
             File.WriteAllText(Path.Combine(folder, "UAConfig.xml"),
