@@ -173,6 +173,22 @@ namespace Sage.Tests
         }
 
         [Fact]
+        public void ReportTabs_ReopenAfterATabClosedInBetween_KeepEveryTab()
+        {
+            var tasks = Container.Resolve<ITaskService>();
+            tasks.LaunchWebLinkTask("https://one.example.com", "One", "One");
+            tasks.LaunchWebLinkTask("https://two.example.com", "Two", "Two");
+            tasks.LaunchReportTask("R1.rpt");
+            tasks.LaunchReportTask("R2.rpt");
+
+            Content.CloseReportWindows(Content.CurrentContentWindows);
+            ((IContentWindows)Content).RemoveAt(1);
+            Content.OpenReportWindows(Content.CurrentContentWindows);
+
+            Assert.Equal(new[] { "https://one.example.com", "R1.rpt", "R2.rpt" }, Content.Tabs.Select(t => t.Window.GetDocumentName()));
+        }
+
+        [Fact]
         public void MenuCommands_FollowTheServicesManagerFlags()
         {
             Assert.False(Main.NewConfigurationCommandAsync.CanExecute(null));

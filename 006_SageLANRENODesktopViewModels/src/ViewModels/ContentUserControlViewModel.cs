@@ -574,8 +574,8 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
                 ObservableCollection<TaskTabViewModel> listTabs = this.Tabs;
                 foreach (Tuple<int, int, string> t in listTabIndexes)
                 {
-                    // Each call returns a new list, so later moves work on the result of earlier
-                    // ones.
+                    // Each move returns a new list (an index out of range returns the same one),
+                    // so later moves work on the result of earlier ones.
                     listTabs = this.InsertTabAtIndex(t.Item1, t.Item2, listTabs);
                 }
 
@@ -915,14 +915,15 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
         /// <param name="listTabs">Tabs.</param>
         private ObservableCollection<TaskTabViewModel> InsertTabAtIndex(int origIndex, int newIndex, ObservableCollection<TaskTabViewModel> listTabs) 
         {
-            // If either index is out of range the result is empty, and the caller then assigns
-            // that empty list to Tabs.
-            ObservableCollection<TaskTabViewModel> listResult = new ObservableCollection<TaskTabViewModel>();
+            // If either index is out of range the tabs are returned as they are, so a tab whose
+            // old position no longer exists stays at the end.
+            ObservableCollection<TaskTabViewModel> listResult = listTabs;
             if (origIndex >= 0
                 && origIndex < listTabs.Count
                 && newIndex >= 0
                 && newIndex < listTabs.Count)
             {
+                listResult = new ObservableCollection<TaskTabViewModel>();
                 // Moves the tab at newIndex into slot origIndex. For example, with tabs A, B, C,
                 // D, origIndex 1 and newIndex 3 the result is A, D, B, C.
                 for ( int i = 0; i < listTabs.Count; ++i)
@@ -935,10 +936,9 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
                     else
                     {
                         listResult.Add(listTabs[newIndex]);
-                        // When origIndex is the last slot, the tab that was there is not added
-                        // again, so the list loses one item.
-                        if( i < listTabs.Count - 1
-                            && origIndex != newIndex)
+                        // The tab that was in this slot follows the moved one, also when the slot
+                        // is the last one.
+                        if( origIndex != newIndex)
                             listResult.Add(listTabs[i]);
                     }
                 }
