@@ -154,6 +154,22 @@ namespace Sage.Tests
         }
 
         [Fact]
+        public void TaskTree_EstimatingFolderWithASubfolder_LoadsItsChildren()
+        {
+            var extended = new WebLinkTask { ShortName = "Estimating - Extended" };
+            var standard = new WebLinkTask { ShortName = "Estimating - Standard" };
+            var estimating = new TaskFolder { ID = "E", Name = "Estimating" };
+            estimating.SubElements.Add(new TaskFolder { ID = "R", Name = "Reports" });
+            estimating.SubElements.Add(extended);
+            estimating.SubElements.Add(standard);
+            var tree = new TaskFolderInfoViewModel(Container, new TaskFolderInfo(estimating), null);
+
+            tree.LoadChildren();
+
+            Assert.Equal(new[] { "Reports", "Estimating - Standard" }, tree.Children.Select(c => c.Name));
+        }
+
+        [Fact]
         public void ContentWindows_AddedFoundShownAndRemoved()
         {
             var tasks = Container.Resolve<ITaskService>();

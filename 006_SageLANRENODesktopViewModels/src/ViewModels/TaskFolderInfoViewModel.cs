@@ -291,10 +291,10 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
                 ITask estimatingDigitizerStandardTask = null;
                 ITask estimatingDigitizerExtendedTask = null;
 
-                foreach (ITask curTask in SourceTaskFolderInfo.SubElements)
+                foreach (ITask curTask in SourceTaskFolderInfo.SubElements.OfType<ITask>())
                 {
-                    // Tasks are matched by exact ShortName. If two share a name, the last one wins
-                    // and only that one can be removed.
+                    // Tasks are matched by exact ShortName (subfolders are passed over). If two
+                    // share a name, the last one wins and only that one can be removed.
                     switch (curTask.ShortName)
                     {
                         case "Estimating - Standard":
