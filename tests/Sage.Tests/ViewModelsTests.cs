@@ -73,6 +73,19 @@ namespace Sage.Tests
         }
 
         [Fact]
+        public void OpenConfiguration_WhoseStartupProgramIsMissing_ShowsAnError()
+        {
+            StartDesktop(Favorites);
+            View.ConfigFile = Path.Combine(Root, "Tools.dskx");
+            File.WriteAllText(View.ConfigFile, "<Tasks><StartupTask><Task ActivationType='DOT_NET' Assembly='Sage.UI' Type='Sage.UI.AppShell.ExternalTask'>"
+                + "<TaskInfo ID='T1' ShortName='Tool' LongName='Tool' Process='/missing/tool'/></Task></StartupTask></Tasks>");
+
+            Main.OpenConfigurationCommandAsync.ExecuteAsync(null).Wait();
+
+            Assert.Equal(Strings.ErrorDesktopConfigurationSelection, View.Errors.Last());
+        }
+
+        [Fact]
         public void FavoritesManager_GroupCommands()
         {
             StartDesktop(Favorites);

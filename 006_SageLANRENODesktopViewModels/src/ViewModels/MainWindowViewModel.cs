@@ -487,6 +487,10 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
                                                                   await FavoritesUserControlViewModel.FavoritesEntitiesToViewModelsAsync(
                                                                      ConfigurationService.FavoritesEntities);
                                                                }
+                                                            } catch (Exception err) {
+                                                               LogException(err);
+                                                               OnError(
+                                                                  string.Format(Strings.ErrorDesktopConfigurationSelection, err.Message));
                                                             } finally {
                                                                Initializing = false;
                                                                SetBusy(false);
