@@ -323,16 +323,18 @@ namespace Sage.Desktop
 							else if (task is ITaskFolder)
 								shortName = ((ITaskFolder)task).Name;
 
+							// The key sorts by name and then by arrival, so elements that share a
+							// name are all kept.
 							switch (sortLevel.ToLower())
 							{
 								case ("top"):
-									_topSortingTasks.Add(shortName, task);
+									_topSortingTasks.Add(Tuple.Create(shortName, _topSortingTasks.Count), task);
 									break;
 								case ("bottom"):
-									_bottomSortingTasks.Add(shortName, task);
+									_bottomSortingTasks.Add(Tuple.Create(shortName, _bottomSortingTasks.Count), task);
 									break;
 								default:
-									_middleSortingTasks.Add(shortName, task);
+									_middleSortingTasks.Add(Tuple.Create(shortName, _middleSortingTasks.Count), task);
 									break;
 							}
 						}
@@ -374,7 +376,7 @@ namespace Sage.Desktop
 
 							TaskReference extTaskRef = new TaskReference(extTask);
 
-							_middleSortingTasks.Add(extTask.ShortName, extTaskRef);
+							_middleSortingTasks.Add(Tuple.Create(extTask.ShortName, _middleSortingTasks.Count), extTaskRef);
 						}
 					}
 					else if (node.Name == "WebLink")
@@ -394,7 +396,7 @@ namespace Sage.Desktop
 
 							TaskReference extTaskRef = new TaskReference(extTask);
 
-							_middleSortingTasks.Add(extTask.ShortName, extTaskRef);
+							_middleSortingTasks.Add(Tuple.Create(extTask.ShortName, _middleSortingTasks.Count), extTaskRef);
 						}
 					}
 				}
