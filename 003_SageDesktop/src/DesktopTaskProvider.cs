@@ -298,6 +298,10 @@ namespace Sage.Desktop
 							FilterMissingAssemblyNodes(node);
 						}
 
+						// A node the filter removed (its assembly is missing) makes no task.
+						if (node.ParentNode == null)
+							continue;
+
 						ITaskElement task = null;
 						task = (ITaskElement)Activation.TypeFactory.CreateObject(node);
 
@@ -442,11 +446,11 @@ namespace Sage.Desktop
 				XmlAttribute taskVerifyAssemblyExistence = taskNode as XmlAttribute;
 				if (taskVerifyAssemblyExistence == null || taskVerifyAssemblyExistence.Value == null ||
 					!taskVerifyAssemblyExistence.Value.Equals("true"))
-					return;
+					continue;
 
 				XmlElement element = taskVerifyAssemblyExistence.OwnerElement;
 				if (element == null)
-					return;
+					continue;
 
 				string assembly = string.Empty;
 				if (element.Attributes.GetNamedItem("Assembly") != null)
