@@ -333,13 +333,24 @@ namespace Sage.LANRENO.Shell
         /// </summary>
         public Plugin SelectedPlugin
         {
-            // A null value is ignored, so a failed reload leaves the current plugin in place. The
+            // A null value is ignored, so a failed reload leaves the current plugin in place; a
+            // new plugin disposes the one it replaces, which ends that plugin's host (errors are
+            // swallowed, as on close, so a host that already ended does not stop the reload). The
             // proxy is wired before the change notices, so listeners see settings events already
             // relayed. View is set last, which raises its own notice.
             set
             {
                 if (value != null)
                 {
+                    if (_piSelectedPlugin != null)
+                    {
+                        try
+                        {
+                            _piSelectedPlugin.Dispose();
+                        }
+                        catch
+                        { }
+                    }
                     _piSelectedPlugin = value;
                     this.SettingsChangedEventProxy = new SettingsChangedEventProxy();
                     _piSelectedPlugin.SettingsChanged += this.SettingsChangedEventProxy.HandleSettingsChangedEvent;

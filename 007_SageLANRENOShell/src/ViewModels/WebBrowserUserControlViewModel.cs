@@ -72,6 +72,14 @@ namespace Sage.LANRENO.Shell.ViewModels {
 
 		public Plugin SelectedPlugin {
 			set {
+				// A reload disposes the plugin it replaces, which ends that plugin's host. Errors
+				// are swallowed, as on close, so a host that already ended does not stop the reload.
+				if (_piSelectedPlugin != null) {
+					try {
+						_piSelectedPlugin.Dispose();
+					}
+					catch { }
+				}
 				_piSelectedPlugin = value;
 				// Each assignment creates a fresh proxy. The plugin's settings changes reach
 				// SettingsChanged through it, with this model as sender.
