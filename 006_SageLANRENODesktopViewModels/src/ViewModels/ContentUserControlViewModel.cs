@@ -463,8 +463,8 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
                         }
                         else
                         {
-                            // A window that refuses to close keeps its content undisposed, but the
-                            // tab is still removed below.
+                            // A window that refuses to close keeps its tab and its content, as
+                            // when the user closes the tab.
                             success = false;
                         }
                     }
@@ -474,7 +474,8 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
                         disposableContent.Dispose();
                     }
 
-                    this.RemoveAt(index);
+                    if (success)
+                        this.RemoveAt(index);
                 }
             }
         }
@@ -973,7 +974,7 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
 		/// <summary>
 		/// Enumerator for iterating over provider collection.
 		/// </summary>
-		internal class ContentWindowEnumerator : IEnumerator
+		internal class ContentWindowEnumerator : IEnumerator, IDisposable
 		{
 			/// <summary>
 			/// Initializes a new instance of the <see cref="ContentWindowEnumerator" /> class.
@@ -1035,6 +1036,14 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
 			/// Gets or sets the current index within the content windows collection.
 			/// </summary>
 			private int Index { get; set; }
+
+			/// <summary>
+			/// Stops watching the tabs; foreach calls it when the enumeration ends.
+			/// </summary>
+			public void Dispose()
+			{
+				(this.ContentWindows as ContentUserControlViewModel).Tabs.CollectionChanged -= Tabs_CollectionChanged;
+			}
 
 			/// <summary>
 			/// Sets the enumerator to its initial position, which is before the first element in the

@@ -1236,8 +1236,9 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
                               tfivmList.AddRange(
                                   tfivmRoot.Children.OfType<TaskFolderInfoViewModel>().Where(folder => !folder.IsTopLevelMenuItemFolder));
                            } catch (Exception err) {
-                              // Any failure discards partial results, so either the whole list or
-                              // nothing is shown; the error itself is not logged.
+                              // Any failure is logged and discards partial results, so either the
+                              // whole list or nothing is shown.
+                              LogException(err);
                               tfivmList.Clear();
                            }
                         });

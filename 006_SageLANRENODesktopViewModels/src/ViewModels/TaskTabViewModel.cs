@@ -37,6 +37,9 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
 			get { return _window; }
 			set
 			{
+				// The window replaced no longer drives this tab's header.
+				if (_window is ISettings)
+					(_window as ISettings).SettingsChanged -= Window_SettingsChanged;
 				_window = value;
 
 				if (Window is ISettings)
