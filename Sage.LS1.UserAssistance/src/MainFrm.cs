@@ -32,7 +32,6 @@ namespace Sage.LS1.UserAssistance
         public MainFrm(string []arg)
         {
             //  arg[0] = AppshellID
-            sAppshellInstanceId = "394809a0-3cd7-4d32-aa24-e58630b52f49"; 
             // arg[0] is the instance id. It must be set before InitializeComponent, which passes
             // it to the help control's constructor.
             sAppshellInstanceId = arg[0]; 
@@ -142,14 +141,12 @@ namespace Sage.LS1.UserAssistance
         public void ReadFromXml()
         {
             AssistancePaneAtrributesCollection objViewsList = _configFileReader.GetPropertyCollection(false);
-            AssistancePaneAttributes UserAssistProp;
 
             int iCount = objViewsList.Count;
             // Docking windows are prepared before any pane is added.
             this.userAssistCtrl.IntializeDockingWindows(this);
             for (int iindex = 0; iindex < iCount; iindex++)
             {
-                UserAssistProp = objViewsList[iindex];
                 this.userAssistCtrl.AddControl(objViewsList[iindex]);
             }
             // Registered only after every pane from the schema has been added.
@@ -176,8 +173,7 @@ namespace Sage.LS1.UserAssistance
 
             // LoadConfigFile is called first so that sConfigFileName names UAConfig.xml rather
             // than the schema file. The size and position are written to that path.
-            Size oSize= new Size();
-            oSize = this.ClientSize;
+            Size oSize = this.ClientSize;
             _configFileReader.SaveConfigFileAttribute(oSize.Height, oSize.Width, this.Location.X, this.Location.Y, sConfigFileName, userAssistCtrl.sSearchAppName);
         }
 
