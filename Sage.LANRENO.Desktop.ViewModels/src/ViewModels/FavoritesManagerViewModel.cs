@@ -269,11 +269,11 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
           return;
         }
 
-        var retval = tuple.Item2;
+        var addedTask = tuple.Item2;
         // The short name labels the node, and the long name is the file path or URL handed to the
         // task factory.
-        var taskVM = retval.TaskType == AddedTask.AddedTaskType.File ? mainViewModel.CreateFileTask(retval.ShortName, retval.LongName) : mainViewModel.CreateWebTask(retval.ShortName, retval.LongName);
-        FavoritesManagerNodeViewModel newViewModel = new FavoritesManagerNodeViewModel(favoriteGroup, retval.ShortName) {
+        var taskVM = addedTask.TaskType == AddedTask.AddedTaskType.File ? mainViewModel.CreateFileTask(addedTask.ShortName, addedTask.LongName) : mainViewModel.CreateWebTask(addedTask.ShortName, addedTask.LongName);
+        FavoritesManagerNodeViewModel newViewModel = new FavoritesManagerNodeViewModel(favoriteGroup, addedTask.ShortName) {
           Source = taskVM,
           Tooltip = taskVM.TypeDescription,
         };
@@ -533,14 +533,12 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
           favorites.Add(groupViewModel);
 
           var tasks = from item in @group.FavoritesItems
-                      select new { item, taskInfo = new TaskInfo(item.SourceTask) }
-                            into e
-                      select new { e, taskInfo = new TaskInfoViewModel(e.taskInfo) }
-                                into e
-                      select new FavoritesManagerNodeViewModel(e.e.item.Name) {
-                        Source = e.taskInfo,
+                      let taskInfo = new TaskInfo(item.SourceTask)
+                      let taskInfoViewModel = new TaskInfoViewModel(taskInfo)
+                      select new FavoritesManagerNodeViewModel(item.Name) {
+                        Source = taskInfoViewModel,
                         Parent = groupViewModel,
-                        Tooltip = e.e.taskInfo.TypeDescription,
+                        Tooltip = taskInfo.TypeDescription,
                       };
 
           foreach (FavoritesManagerNodeViewModel child in tasks) {
@@ -594,11 +592,11 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
 
               // need to override the reference name here, change isn't reflected in the actual task
               doc.LoadXml(taskInfo.Xml);
-              XmlNode xn = doc.SelectSingleNode("/Task/TaskInfo");
-              if (xn != null) {
+              XmlNode taskInfoNode = doc.SelectSingleNode("/Task/TaskInfo");
+              if (taskInfoNode != null) {
                 XmlAttribute referenceName = doc.CreateAttribute("ReferenceName");
                 referenceName.Value = task.DisplayName;
-                xn.Attributes.SetNamedItem(referenceName);
+                taskInfoNode.Attributes.SetNamedItem(referenceName);
                 taskInfo.Xml = doc.OuterXml;
                 taskInfo.ReferenceName = task.DisplayName;
               }
@@ -802,8 +800,8 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
         folder.LoadChildren();
         // The children are appended and not cleared first, so calling this twice on the same node
         // adds them twice.
-        foreach (FavoritesManagerNodeViewModel child in from child in folder.Children
-                                                        select new FavoritesManagerNodeViewModel(child.Name) { Source = child }) {
+        foreach (FavoritesManagerNodeViewModel child in from taskNode in folder.Children
+                                                        select new FavoritesManagerNodeViewModel(taskNode.Name) { Source = taskNode }) {
           node.Children.Add(child);
         }
       } catch {
