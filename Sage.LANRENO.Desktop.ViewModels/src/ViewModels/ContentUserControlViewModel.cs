@@ -166,14 +166,14 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
                         || tab.Task == null)
                         continue;
 
-                    ISettings i = tab.Window as ISettings;
-                    if( i ==  null
-                        || i.XML == null )
+                    ISettings settings = tab.Window as ISettings;
+                    if( settings ==  null
+                        || settings.XML == null )
                         continue;
 
                     // The document name is trimmed here but not in the save and restore commands,
                     // so their keys may differ from this value.
-                    contentInfos.Add(new Tuple<string, string, string>(tab.Task.ID, tab.Window.GetDocumentName().Trim(), i.XML));
+                    contentInfos.Add(new Tuple<string, string, string>(tab.Task.ID, tab.Window.GetDocumentName().Trim(), settings.XML));
                 }
 
                 return contentInfos;
@@ -283,15 +283,15 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
                                         || tab.Window == null)
                                         continue;
 
-                                    ISettings i = tab.Window as ISettings;
-                                    if (i == null
-                                        || string.IsNullOrEmpty(i.XML))
+                                    ISettings settings = tab.Window as ISettings;
+                                    if (settings == null
+                                        || string.IsNullOrEmpty(settings.XML))
                                         continue;
 
                                     string sFilename = tab.Window.GetDocumentName();
                                     // The indexer overwrites an earlier snapshot for the same file
                                     // instead of throwing on a duplicate key.
-                                    ReportFilenameToParameterValuesXMLDictionary[sFilename] = i.XML;
+                                    ReportFilenameToParameterValuesXMLDictionary[sFilename] = settings.XML;
                                 }
                             },
                             o =>
@@ -319,15 +319,15 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
                                         || tab.Window == null)
                                         continue;
 
-                                    ISettings i = tab.Window as ISettings;
-                                    if (i == null)
+                                    ISettings settings = tab.Window as ISettings;
+                                    if (settings == null)
                                         continue;
 
                                     string sFilename = tab.Window.GetDocumentName();
                                     // Tabs whose report was never saved keep their current XML.
                                     if (ReportFilenameToParameterValuesXMLDictionary.ContainsKey(sFilename))
                                     {
-                                        i.XML = ReportFilenameToParameterValuesXMLDictionary[sFilename];
+                                        settings.XML = ReportFilenameToParameterValuesXMLDictionary[sFilename];
                                     }
                                 }
                             },
@@ -502,10 +502,10 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
                     && tab.Task.TypeDescription.StartsWith("Crystal", StringComparison.OrdinalIgnoreCase))
                 {
                     string sXMLSettings = string.Empty;
-                    ISettings i = tab.Window as ISettings;
-                    if (i != null)
+                    ISettings settings = tab.Window as ISettings;
+                    if (settings != null)
                     {
-                        sXMLSettings = i.XML;
+                        sXMLSettings = settings.XML;
                     }
                     // The key is the tab's position before removal; OpenReportWindows uses it to
                     // put the reopened tab back in place. Add throws if that index was already
@@ -545,7 +545,7 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
 
             // Taken before any report is reopened; if no tabs existed, the reopened ones are left
             // in the order they were added.
-            bool bTabs = this.Tabs.Count > 0;
+            bool bTabsExisted = this.Tabs.Count > 0;
 
             // SortedDictionary gives keys in ascending order, so lower original positions are
             // restored first.
@@ -555,22 +555,22 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
                 // it is executed and added.
                 listTabIndexes.Add(new Tuple<int, int, string>(i, this.Tabs.Count, this._CurrentCrystalReportWindows[i].Item1));
 
-                TaskInfo ti = TaskService.CreateReportTask(this._CurrentCrystalReportWindows[i].Item1);
-                ISettings iSettings = ti.SourceTask as ISettings;
+                TaskInfo taskInfo = TaskService.CreateReportTask(this._CurrentCrystalReportWindows[i].Item1);
+                ISettings taskSettings = taskInfo.SourceTask as ISettings;
                 // Empty saved XML is not written back, so the new task keeps its own default
                 // parameters.
-                if (iSettings != null
+                if (taskSettings != null
                     && !string.IsNullOrEmpty(this._CurrentCrystalReportWindows[i].Item2))
                 {
-                    iSettings.XML = this._CurrentCrystalReportWindows[i].Item2;
+                    taskSettings.XML = this._CurrentCrystalReportWindows[i].Item2;
                 }
 
                 // Executing the task is expected to add its tab through AddWindow at the end of
                 // Tabs.
-                ti.Execute();
+                taskInfo.Execute();
             }
 
-            if (bTabs)
+            if (bTabsExisted)
             {
                 ObservableCollection<TaskTabViewModel> listTabs = this.Tabs;
                 foreach (Tuple<int, int, string> t in listTabIndexes)
@@ -873,10 +873,10 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
 					// Climbs from the tab control to its Grid and then to the content view; any
 					// other layout skips selection.
 					Grid tabItemContent = ((TabablzControl)args.Owner).Parent as Grid;
-					IContentUserControl icuc = tabItemContent != null ? tabItemContent.Parent as IContentUserControl : null;
-					if (icuc != null)
+					IContentUserControl contentUserControl = tabItemContent != null ? tabItemContent.Parent as IContentUserControl : null;
+					if (contentUserControl != null)
                     {
-						icuc.EnsureTabSelected(tabItem);
+						contentUserControl.EnsureTabSelected(tabItem);
                     }
                 }
                 catch

@@ -33,7 +33,7 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
       private bool applicationsListAlreadyInitialized;
       private bool initializing;
       private UnityContainer container;
-      private ObservableCollection<string> _applicationHelpMap = new ObservableCollection<string>();
+      private ObservableCollection<string> _assistanceSourceItems = new ObservableCollection<string>();
       private string _selectedApplicationHelpSource = string.Empty;
       private IMainWindowViewModelView view;
       private RelayCommand manageFavoritesCommand;
@@ -135,10 +135,10 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
       }
 
       public ObservableCollection<string> AssistanceSourceItems {
-         get { return this._applicationHelpMap; }
+         get { return this._assistanceSourceItems; }
          private set {
-            if (value != this._applicationHelpMap) {
-               this._applicationHelpMap = value;
+            if (value != this._assistanceSourceItems) {
+               this._assistanceSourceItems = value;
                RaisePropertyChanged("AssistanceSourceItems");
             }
          }
@@ -181,14 +181,14 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
       /// </summary>
       public ObservableCollection<ITaskNode> SelectedApplicationTasks {
          get {
-            ObservableCollection<ITaskNode> oc = new ObservableCollection<ITaskNode>();
+            ObservableCollection<ITaskNode> tasks = new ObservableCollection<ITaskNode>();
             if (SelectedApplicationFolder != null) {
                if (SelectedApplicationFolder.Children.Count == 0) {
                   SelectedApplicationFolder.LoadChildren();
                }
-               oc = SelectedApplicationFolder.Children;
+               tasks = SelectedApplicationFolder.Children;
             }
-            return oc;
+            return tasks;
          }
       }
 
@@ -1088,8 +1088,7 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
       }
 
       public bool CanClose() {
-         var result = DesktopServicesManager.AppShell_Closing();
-         return result;
+         return DesktopServicesManager.AppShell_Closing();
       }
 
       public void RaiseDesktopSettingsMenuVisiblePropertyChanged() {

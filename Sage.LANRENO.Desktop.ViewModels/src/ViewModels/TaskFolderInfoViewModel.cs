@@ -227,15 +227,15 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels
 
                             foreach (ITaskElement element in SourceTaskFolderInfo.SubElements)
                             {
-                                ITaskFolder fold = element as ITaskFolder;
+                                ITaskFolder folder = element as ITaskFolder;
                                 ITask curTask = element as ITask;
 
-                                if (fold != null)
+                                if (folder != null)
                                 {
                                     // Subfolders are always added whatever their visibility; only
                                     // tasks are filtered. Top-level menu item tasks are never
                                     // added here.
-                                    listChildren.Add(new TaskFolderInfoViewModel(Container, new TaskFolderInfo(fold), this));
+                                    listChildren.Add(new TaskFolderInfoViewModel(Container, new TaskFolderInfo(folder), this));
                                 }
                                 else if (curTask != null && !curTask.IsTopLevelMenuItem)
                                 {
