@@ -421,7 +421,7 @@ namespace Sage.Desktop
 
 					iconTemp.Dispose();
 
-					FieldInfo[] fields = ((object)task).GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
+					FieldInfo[] fields = task.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
 					foreach (FieldInfo info in fields)
 					{
 						if (info.Name == "_iconIndex")
@@ -561,9 +561,7 @@ namespace Sage.Desktop
 				data = Crypto(data, EncryptionAction.Decrypt);
 			}
 
-			MemoryStream data2 = new MemoryStream(data, 0, data.Length);
-
-			return data2;
+			return new MemoryStream(data, 0, data.Length);
 		}
 
 		private static byte[] ReadBytes(string path)
