@@ -58,7 +58,7 @@ namespace Sage.Desktop
             // instance keeps the old owner.
             if (node.Attributes[PRODUCT_ID_ATTRIBUTE_NAME] != null)
             {
-                ProductId = Convert.ToString(node.Attributes[PRODUCT_ID_ATTRIBUTE_NAME].Value);
+                ProductId = node.Attributes[PRODUCT_ID_ATTRIBUTE_NAME].Value;
             }
 
             this.LoadFromXML(node);

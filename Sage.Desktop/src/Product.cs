@@ -62,7 +62,7 @@ namespace Sage.Desktop
             // several products.
             foreach (XmlNode node in productNode.SelectNodes(@"Module"))
             {
-                this.Modules.Add(new Module((XmlElement)node));
+                this.Modules.Add(new Module(node));
             }
         }
 

@@ -247,12 +247,8 @@ namespace Sage.Desktop
 		/// </summary>
 		private ITaskRegistrar CreateCOMHandler( string ProgID )
 		{
-			ITaskRegistrar handler = null;
-
 			Type t = Type.GetTypeFromProgID( ProgID );
-			handler = (ITaskRegistrar)Activator.CreateInstance( t );
-
-			return handler;
+			return (ITaskRegistrar)Activator.CreateInstance( t );
 		}
 
 		/// <summary>
