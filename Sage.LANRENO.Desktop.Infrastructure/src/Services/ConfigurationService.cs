@@ -1228,7 +1228,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
 
         private void ToXml(XmlDocument document, XmlNode root)
         {
-            ArgumentValidator.ValidateNonNullReference((object)document, "document", this.GetType().Name);
+            ArgumentValidator.ValidateNonNullReference(document, "document", this.GetType().Name);
             var documentBuilder = new XmlDocumentBuilder(document);
             var tasksNode = documentBuilder.CreateElement(root, "Tasks");
             if (this._startupTasks.Count > 0)

@@ -26,7 +26,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
         public DesktopProductManifest()
         {
             var ver = Assembly.GetExecutingAssembly().GetName().Version;
-            CurrentVersion = string.Format((IFormatProvider)CultureInfo.InvariantCulture, "{0}.{1}",
+            CurrentVersion = string.Format(CultureInfo.InvariantCulture, "{0}.{1}",
                     new object[] { ver.Major, ver.Minor });
         }
 

@@ -626,7 +626,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
 
             // A driver that declines initialization cancels the whole load; the caller sees
             // LoadCanceledException rather than a logged warning.
-            if (!_appDriver.Initialize((IAppShell)DesktopServicesManager))
+            if (!_appDriver.Initialize(DesktopServicesManager))
             {
                 throw new LoadCanceledException();
             }
@@ -642,7 +642,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
             try
             {
                 IAppDriver desktopDriver = new SolvinorDesktopDriver(Container);
-                if (!desktopDriver.Initialize((IAppShell)DesktopServicesManager))
+                if (!desktopDriver.Initialize(DesktopServicesManager))
                 {
                     throw new LoadCanceledException();
                 }
@@ -680,7 +680,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
                                 {
                                     //Initialize the driver if it hasn't already been initialized.  If the driver was set via InitializeAppDriver then it will already be initialized.
                                     desktopDriver = component as IAppDriver;
-                                    if (!desktopDriver.Initialize((IAppShell)DesktopServicesManager))
+                                    if (!desktopDriver.Initialize(DesktopServicesManager))
                                     {
                                         throw new LoadCanceledException();
                                     }
