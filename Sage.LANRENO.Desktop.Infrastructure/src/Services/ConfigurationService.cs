@@ -672,25 +672,25 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
                         // Option keeps whatever value it had in the file.
                         if (node.Attributes["ID"].Value == "ViewSecondaryStartupTask")
                         {
-                            var attrCol = node.Attributes.GetNamedItem("Value", string.Empty);
+                            var valueAttribute = node.Attributes.GetNamedItem("Value", string.Empty);
                             // bool.ToString writes "True" or "False", which Convert.ToBoolean
                             // reads back when the options are loaded.
-                            attrCol.Value = this.DesktopSettings.ShowMySage.ToString();
-                            node.Attributes.SetNamedItem(attrCol);
+                            valueAttribute.Value = this.DesktopSettings.ShowMySage.ToString();
+                            node.Attributes.SetNamedItem(valueAttribute);
                         }
 
                         if (node.Attributes["ID"].Value == "ViewSCPCPage")
                         {
-                            var attrCol = node.Attributes.GetNamedItem("Value", string.Empty);
-                            attrCol.Value = this.DesktopSettings.ShowSCPC.ToString();
-                            node.Attributes.SetNamedItem(attrCol);
+                            var valueAttribute = node.Attributes.GetNamedItem("Value", string.Empty);
+                            valueAttribute.Value = this.DesktopSettings.ShowSCPC.ToString();
+                            node.Attributes.SetNamedItem(valueAttribute);
                         }
 
                         if (node.Attributes["ID"].Value == "ViewSSOPage")
                         {
-                            var attrCol = node.Attributes.GetNamedItem("Value", string.Empty);
-                            attrCol.Value = this.DesktopSettings.ShowSSO.ToString();
-                            node.Attributes.SetNamedItem(attrCol);
+                            var valueAttribute = node.Attributes.GetNamedItem("Value", string.Empty);
+                            valueAttribute.Value = this.DesktopSettings.ShowSSO.ToString();
+                            node.Attributes.SetNamedItem(valueAttribute);
                         }
                     }
                 }
@@ -732,7 +732,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
 
             if (extensions.Length != 0)
             {
-                var hasError = false;
+                var contentsUpdated = false;
                 foreach (IExtensionSet extension in extensions)
                 {
                     // Each updater extension runs at most once per file. Its key is recorded in
@@ -750,16 +750,16 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
                                 doc.Load(codePath);
                                 foreach (XmlNode updateElement in doc.SelectNodes("//Component"))
                                 {
-                                    var factory = (IConfigUpdateProvider)TypeFactory.CreateObject(updateElement);
+                                    var updateProvider = (IConfigUpdateProvider)TypeFactory.CreateObject(updateElement);
                                     // Each component gets the output of the one before it, so the
                                     // order of registration decides the order of the edits.
-                                    if (factory.Update(configContents))
+                                    if (updateProvider.Update(configContents))
                                     {
-                                        configContents = factory.UpdatedConfig;
-                                        // Despite the name, this flag means at least one updater
+                                        configContents = updateProvider.UpdatedConfig;
+                                        // This flag means at least one updater
                                         // changed the contents. It leads to the updated text being
                                         // kept as the current configuration so it gets saved.
-                                        hasError = true;
+                                        contentsUpdated = true;
                                     }
                                 }
                             }
@@ -774,7 +774,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
                     }
                 }
 
-                if (hasError)
+                if (contentsUpdated)
                 {
                     this.IsSageGroupNameChanged = true;
                     this._updatedConfigContent = configContents;
@@ -1281,13 +1281,13 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
                     documentBuilder.AddAttribute(option, "ID", "ViewSecondaryStartupTask");
                     documentBuilder.AddAttribute(option, "Value", this.DesktopSettings.ShowMySage.ToString());
                     {
-                        var option2 = documentBuilder.CreateElement(optionsNode, "Option");
-                        documentBuilder.AddAttribute(option2, "ID", "ViewSCPCPage");
-                        documentBuilder.AddAttribute(option2, "Value", this.DesktopSettings.ShowSCPC.ToString());
+                        var scpcOption = documentBuilder.CreateElement(optionsNode, "Option");
+                        documentBuilder.AddAttribute(scpcOption, "ID", "ViewSCPCPage");
+                        documentBuilder.AddAttribute(scpcOption, "Value", this.DesktopSettings.ShowSCPC.ToString());
                         {
-                            var option3 = documentBuilder.CreateElement(optionsNode, "Option");
-                            documentBuilder.AddAttribute(option3, "ID", "ViewSSOPage");
-                            documentBuilder.AddAttribute(option3, "Value", this.DesktopSettings.ShowSSO.ToString());
+                            var ssoOption = documentBuilder.CreateElement(optionsNode, "Option");
+                            documentBuilder.AddAttribute(ssoOption, "ID", "ViewSSOPage");
+                            documentBuilder.AddAttribute(ssoOption, "Value", this.DesktopSettings.ShowSSO.ToString());
                         }
                     }
                 }
@@ -1372,21 +1372,21 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
             documentBuilder.AddAttribute(taskInfo, "ReferenceID", "4CE11ED8-8331-411E-9768-03209BE34E67");
             taskNode.AppendChild(taskInfo);
             secondaryStartupTask.AppendChild(taskNode);
-            var taskNodeOne = taskDocument.CreateElement("Task");
-            documentBuilder.AddAttribute(taskNodeOne, "ActivationType", "DOT_NET");
-            documentBuilder.AddAttribute(taskNodeOne, "Assembly", "tsShellTasks");
-            documentBuilder.AddAttribute(taskNodeOne, "Type", "Sage.UI.AppShell.WebLinkTask");
-            var taskInfoOne = taskDocument.CreateElement("TaskInfo");
-            documentBuilder.AddAttribute(taskInfoOne, "ID", "8B4A6388-9366-4345-A969-C036D425F623");
-            documentBuilder.AddAttribute(taskInfoOne, "ShortName", Strings.SSOTaskShortName);
-            documentBuilder.AddAttribute(taskInfoOne, "LongName", Strings.SSOTaskLongName);
-            documentBuilder.AddAttribute(taskInfoOne, "ActivationType", "DOT_NET");
-            documentBuilder.AddAttribute(taskInfoOne, "Assembly", "tsShellTasks");
-            documentBuilder.AddAttribute(taskInfoOne, "Type", "Sage.UI.AppShell.ProxyWebBrowserContentWindow");
-            documentBuilder.AddAttribute(taskInfoOne, "URL", Strings.SSOTaskURL);
-            documentBuilder.AddAttribute(taskInfoOne, "ReferenceID", "F651E069-93B2-45C6-8DFB-C187301ED523");
-            taskNodeOne.AppendChild(taskInfoOne);
-            secondaryStartupTask.AppendChild(taskNodeOne);
+            var ssoTaskNode = taskDocument.CreateElement("Task");
+            documentBuilder.AddAttribute(ssoTaskNode, "ActivationType", "DOT_NET");
+            documentBuilder.AddAttribute(ssoTaskNode, "Assembly", "tsShellTasks");
+            documentBuilder.AddAttribute(ssoTaskNode, "Type", "Sage.UI.AppShell.WebLinkTask");
+            var ssoTaskInfo = taskDocument.CreateElement("TaskInfo");
+            documentBuilder.AddAttribute(ssoTaskInfo, "ID", "8B4A6388-9366-4345-A969-C036D425F623");
+            documentBuilder.AddAttribute(ssoTaskInfo, "ShortName", Strings.SSOTaskShortName);
+            documentBuilder.AddAttribute(ssoTaskInfo, "LongName", Strings.SSOTaskLongName);
+            documentBuilder.AddAttribute(ssoTaskInfo, "ActivationType", "DOT_NET");
+            documentBuilder.AddAttribute(ssoTaskInfo, "Assembly", "tsShellTasks");
+            documentBuilder.AddAttribute(ssoTaskInfo, "Type", "Sage.UI.AppShell.ProxyWebBrowserContentWindow");
+            documentBuilder.AddAttribute(ssoTaskInfo, "URL", Strings.SSOTaskURL);
+            documentBuilder.AddAttribute(ssoTaskInfo, "ReferenceID", "F651E069-93B2-45C6-8DFB-C187301ED523");
+            ssoTaskNode.AppendChild(ssoTaskInfo);
+            secondaryStartupTask.AppendChild(ssoTaskNode);
             return taskDocument;
         }
 
@@ -1414,10 +1414,10 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
             documentBuilder.AddAttribute(optionNode, "ID", "ViewSCPCPage");
             documentBuilder.AddAttribute(optionNode, "Value", "True");
             OptionElement.AppendChild(optionNode);
-            var optionNodeOne = taskDocument.CreateElement("Option");
-            documentBuilder.AddAttribute(optionNodeOne, "ID", "ViewSSOPage");
-            documentBuilder.AddAttribute(optionNodeOne, "Value", "True");
-            OptionElement.AppendChild(optionNodeOne);
+            var ssoOptionNode = taskDocument.CreateElement("Option");
+            documentBuilder.AddAttribute(ssoOptionNode, "ID", "ViewSSOPage");
+            documentBuilder.AddAttribute(ssoOptionNode, "Value", "True");
+            OptionElement.AppendChild(ssoOptionNode);
             return taskDocument;
         }
 
