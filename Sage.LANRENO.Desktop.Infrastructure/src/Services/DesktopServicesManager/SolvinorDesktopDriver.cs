@@ -713,15 +713,15 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
                 } else {
                     // 2nd reply is System.Boolean with Result
                     var usePersistedMRU = new MessageTypeDescriptor(EnterpriseMessageIds.DATAFOLDER_USELAST);
-                    var reply2 = new EnterpriseMessageResponse(EPriseMessageBoard.SendMessage(usePersistedMRU.Xml, null));
-                    reply2.ThrowExceptionIfErrorExists();
-                    var useLastSetting = string.Compare(reply2.ReturnValue, "true", StringComparison.OrdinalIgnoreCase) == 0;
+                    var useLastReply = new EnterpriseMessageResponse(EPriseMessageBoard.SendMessage(usePersistedMRU.Xml, null));
+                    useLastReply.ThrowExceptionIfErrorExists();
+                    var useLastSetting = string.Compare(useLastReply.ReturnValue, "true", StringComparison.OrdinalIgnoreCase) == 0;
 
                     var getLastFolder = new MessageTypeDescriptor(EnterpriseMessageIds.DATAFOLDER_GETLAST);
                     // 3rd reply is System.String with ReturnValue
-                    var reply3 = new EnterpriseMessageResponse(EPriseMessageBoard.SendMessage(getLastFolder.Xml, null));
-                    reply3.ThrowExceptionIfErrorExists();
-                    var persistedDataFolder = Sage.Xml.XmlStringEscape.UnEscape(reply3.ReturnValue);
+                    var lastFolderReply = new EnterpriseMessageResponse(EPriseMessageBoard.SendMessage(getLastFolder.Xml, null));
+                    lastFolderReply.ThrowExceptionIfErrorExists();
+                    var persistedDataFolder = Sage.Xml.XmlStringEscape.UnEscape(lastFolderReply.ReturnValue);
 
                     var companyRole = new CompanySecurityRole(GetSystemSession());
 
@@ -1125,11 +1125,11 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.DesktopServicesManager
             CurrentConnectionInfo.SetAccountingInfo(new AccountingConnectionInfo(dataFolder, userID, password));
             CurrentConnectionInfo.SetSystemInfo(new SystemConnectionInfo(userID, password));
 
-            var df2 = new DataFolderClass();
+            var df = new DataFolderClass();
             string strDataFolderAlias;
             string strCompanyConnectionAlias;
             DataFolderType fType;
-            df2.GetDataFolderInformation(dataFolder, out strDataFolderAlias, out strCompanyConnectionAlias, out fType);
+            df.GetDataFolderInformation(dataFolder, out strDataFolderAlias, out strCompanyConnectionAlias, out fType);
 
             // Bug 131390: Invoke PublishCompanyConnection to determine if this new data folder
             // requires a temporary or permanent connection and to make that connection so investigators

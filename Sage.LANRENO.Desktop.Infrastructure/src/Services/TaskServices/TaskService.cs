@@ -344,10 +344,10 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services.TaskServices
             try
             {
                 ReportFactory factory = new ReportFactory();
-                var strRetVal = factory.CreateReport().DoesReportNeedUpgrade(strReportFilename);
+                var needsUpgrade = factory.CreateReport().DoesReportNeedUpgrade(strReportFilename);
                 // A report that needs no upgrade is valid; every other path, an upgrade being
                 // needed or an exception, returns false.
-                if (!strRetVal)
+                if (!needsUpgrade)
                 {
                     return true;
                 }
