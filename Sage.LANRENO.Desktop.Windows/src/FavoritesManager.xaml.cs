@@ -131,12 +131,10 @@ namespace Sage.LANRENO.Desktop.Windows
 		    };
 		    if (dialog.ShowDialog().GetValueOrDefault())
 		    {
-			    var webTask = dialog.SelectedValue;
-			    var description = dialog.SelectedDescription;
 			    return Tuple.Create(true, new AddedTask
 			    {
-					LongName = webTask,
-				    ShortName = description,
+					LongName = dialog.SelectedValue,
+				    ShortName = dialog.SelectedDescription,
 					TaskType = dialog.TaskType
 			    });
 		    }
@@ -437,10 +435,9 @@ namespace Sage.LANRENO.Desktop.Windows
                 return; // not valid so bail
             }
 
-            // The hard casts assume both ends are RadTreeViewItem and throw otherwise. A failed
-            // `as` leaves the node null.
-            var draggedItem = ((RadTreeViewItem)(options.DragSourceItem)).DataContext as FavoritesManagerNodeViewModel;
-            var dropTarget = ((RadTreeViewItem)(options.DropTargetItem)).DataContext as FavoritesManagerNodeViewModel;
+            // A failed `as` leaves the node null.
+            var draggedItem = options.DragSourceItem.DataContext as FavoritesManagerNodeViewModel;
+            var dropTarget = options.DropTargetItem.DataContext as FavoritesManagerNodeViewModel;
 
             e.Handled = true;
             switch (options.DropPosition)
@@ -472,8 +469,8 @@ namespace Sage.LANRENO.Desktop.Windows
             {
                 return;// not valid so bail
             }
-            var draggedItem = ((RadTreeViewItem) (options.DragSourceItem)).DataContext as FavoritesManagerNodeViewModel;
-            var dropTarget = ((RadTreeViewItem) (options.DropTargetItem)).DataContext as FavoritesManagerNodeViewModel;
+            var draggedItem = options.DragSourceItem.DataContext as FavoritesManagerNodeViewModel;
+            var dropTarget = options.DropTargetItem.DataContext as FavoritesManagerNodeViewModel;
 
             e.Handled = true;
             switch (options.DropPosition)
@@ -503,7 +500,7 @@ namespace Sage.LANRENO.Desktop.Windows
                 return false;
             }
 
-            var dt = string.Empty;
+            var preposition = string.Empty;
             switch (options.DropPosition)
             {
                 case DropPosition.Before:
@@ -514,7 +511,7 @@ namespace Sage.LANRENO.Desktop.Windows
                         // not a task
                         return false;
                     }
-                    dt = "before";
+                    preposition = "before";
                     break;
                 case DropPosition.After:
                     if (dest.Children.Count > 0 || dest.Parent == null)
@@ -522,13 +519,13 @@ namespace Sage.LANRENO.Desktop.Windows
                         // not a task
                         return false;
                     }
-                    dt = "after";
+                    preposition = "after";
                     break;
                 case DropPosition.Inside:
                     // can always drop inside target group in favorites
                     dragVisual.IsDropPossible = true;
                     options.DropAction = DropAction.Move;
-                    dt = "to";
+                    preposition = "to";
                     break;
                 default:
                     return false;
@@ -536,7 +533,7 @@ namespace Sage.LANRENO.Desktop.Windows
 
             // The result reads, for example, "Add before Invoices" or "Add to Invoices", depending
             // on the position and the target name.
-            dragVisual.DropActionText = "Add " + dt + " " + dest.DisplayName;
+            dragVisual.DropActionText = "Add " + preposition + " " + dest.DisplayName;
             return true;
         }
 
