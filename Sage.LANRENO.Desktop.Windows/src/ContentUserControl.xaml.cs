@@ -91,7 +91,7 @@ namespace Sage.LANRENO.Desktop.Windows
 		public CustomPopupPlacement[] GetDropDownSubmenuPopupPlacement(Size sizePopup, Size sizeTarget, Point ptOffset)
 		{
 			// Place the popup below our target, aligned with its right edge
-			var defaultPlacement = new CustomPopupPlacement[]
+			return new CustomPopupPlacement[]
 			{
 				new CustomPopupPlacement()
                     {
@@ -100,8 +100,6 @@ namespace Sage.LANRENO.Desktop.Windows
                         Point = new Point(sizeTarget.Width - sizePopup.Width, sizeTarget.Height)
 					}
 			};
-
-			return defaultPlacement;
 		}
 
 		//  ****************************************************************************
@@ -129,8 +127,7 @@ namespace Sage.LANRENO.Desktop.Windows
 					{
 						// This replaces the window's whole settings XML, and only web browser tabs
 						// receive it. The URL is escaped, as it may hold '&' between query parameters.
-						string strXml = string.Format(CultureInfo.InvariantCulture, @"<Settings><HomeURL>{0}</HomeURL></Settings>", SecurityElement.Escape(strHomeURL));
-						settings.XML = strXml;
+						settings.XML = string.Format(CultureInfo.InvariantCulture, @"<Settings><HomeURL>{0}</HomeURL></Settings>", SecurityElement.Escape(strHomeURL));
 					}
 				}
 			}

@@ -104,7 +104,7 @@ namespace Sage.LANRENO.Desktop.Windows
         /// <returns>Popup placements</returns>
         public CustomPopupPlacement[] GetDropDownSubmenuPopupPlacement(Size sizePopup, Size sizeTarget, Point ptOffset)
         {
-            CustomPopupPlacement[] ttplaces = new CustomPopupPlacement[] {
+            return new CustomPopupPlacement[] {
                 new CustomPopupPlacement() {
                     // The popup's right edge lines up with the target's right edge and its top
                     // sits at the target's bottom. Example: target 100x30, popup 160 wide gives
@@ -112,7 +112,6 @@ namespace Sage.LANRENO.Desktop.Windows
                     Point  = new Point(sizeTarget.Width - sizePopup.Width, sizeTarget.Height)
                 }
             };
-            return ttplaces;
         }
 
         private void CloseButton_Click(object sender, RoutedEventArgs args)
