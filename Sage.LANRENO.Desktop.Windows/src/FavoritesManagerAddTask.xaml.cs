@@ -78,7 +78,7 @@ namespace Sage.LANRENO.Desktop.Windows
 
                 // The XAML default is a transparent brush; only in that case is the themed frame
                 // built by hand.
-                if ((borderSelected.BorderBrush as SolidColorBrush)?.Color == Color.FromArgb(0, 255, 255, 255))
+                if ((borderSelected.BorderBrush as SolidColorBrush)?.Color == Colors.Transparent)
                 {
                     //show the normal border
                     var thinBorder = new Border
