@@ -756,9 +756,8 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
                                     if (updateProvider.Update(configContents))
                                     {
                                         configContents = updateProvider.UpdatedConfig;
-                                        // This flag means at least one updater
-                                        // changed the contents. It leads to the updated text being
-                                        // kept as the current configuration so it gets saved.
+                                        // At least one updater changed the contents: the updated
+                                        // text is kept as the current configuration so it gets saved.
                                         contentsUpdated = true;
                                     }
                                 }
