@@ -584,15 +584,15 @@ namespace Sage.LANRENO.Shell
         // See if the file/table is available.
         Mouse.OverrideCursor = Cursors.Wait;
         // Only the file name part is used: "Data\Accounts.acm" gives "Accounts.acm".
-        var reportDateWindow = Path.GetFileName(fileName);
+        var dataFileName = Path.GetFileName(fileName);
         // With a SQL connection, both the check and the table location get empty credentials.
         // Otherwise they get the signed-in user's.
         string reportUserID = UseSQLConnection ? string.Empty : UserID;
         string reportPassword = UseSQLConnection ? string.Empty : Password;
         // The file is validated before the table location is changed. A missing file therefore
         // ends in the error dialog, and the location stays as it was.
-        CrystalReportService.ValidateFileForReport(fileLocation, reportDateWindow, null, reportUserID, reportPassword);
-        crystalReportWrapper.SetTableLocation(fileExtension.ToUpper(), reportDateWindow, reportUserID, reportPassword);
+        CrystalReportService.ValidateFileForReport(fileLocation, dataFileName, null, reportUserID, reportPassword);
+        crystalReportWrapper.SetTableLocation(fileExtension.ToUpper(), dataFileName, reportUserID, reportPassword);
       }
       // If not found we ask the user for new information.
       catch (Exception ex)
