@@ -93,21 +93,21 @@ namespace Sage.LANRENO.Shell.ViewModels {
 			get {
 				// Created once on first access, so bindings always get the same command instance.
 				return _helpCommand ?? (_helpCommand = new RelayCommand(
-				   obj => {
+				   parameter => {
 					   // If no View is attached, Help, OK and Cancel do nothing.
 					   if (View != null) {
 						   View.ShowHelp(HelpFile,HelpTopic);
 					   }
 					   return;
 				   },
-				   obj => true));
+				   parameter => true));
 			}
 		}
 		public RelayCommand OKCommand {
 			get {
 				// OK is enabled only after a non-empty filename has been selected.
 				return _okCommand ?? (_okCommand = new RelayCommand(
-				   obj => {
+				   parameter => {
 					   if (View != null) {
 						   // This is set before closing so the view reports acceptance. Cancel
 						   // closes without setting it.
@@ -116,19 +116,19 @@ namespace Sage.LANRENO.Shell.ViewModels {
 					   }
 					   return;
 				   },
-				   obj=> IsTableFilenameSelected));
+				   parameter=> IsTableFilenameSelected));
 			}
 		}
 		public RelayCommand CancelCommand {
 			get {
 				return _cancelCommand ?? (_cancelCommand = new RelayCommand(
-				   obj => {
+				   parameter => {
 					   if (View != null) {
 						   View.CloseView();
 					   }
 					   return;
 				   },
-				   obj => true));
+				   parameter => true));
 			}
 		}
 		#endregion commands
