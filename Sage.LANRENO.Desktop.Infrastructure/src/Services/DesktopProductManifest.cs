@@ -26,8 +26,7 @@ namespace Sage.LANRENO.Desktop.Infrastructure.Services
         public DesktopProductManifest()
         {
             var ver = Assembly.GetExecutingAssembly().GetName().Version;
-            CurrentVersion = string.Format(CultureInfo.InvariantCulture, "{0}.{1}",
-                    new object[] { ver.Major, ver.Minor });
+            CurrentVersion = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", ver.Major, ver.Minor);
         }
 
         /// <summary>
