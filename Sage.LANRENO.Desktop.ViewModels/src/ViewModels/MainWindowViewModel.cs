@@ -1314,7 +1314,7 @@ namespace Sage.LANRENO.Desktop.ViewModels.ViewModels {
          await Task.Run(() => {
                            var applicationHelpMap = DesktopServicesManager.ApplicationHelpMap;
                            if (applicationHelpMap != null) {
-                              assistanceSourceItems.AddRange(Enumerable.Cast<string>(applicationHelpMap.Keys));
+                              assistanceSourceItems.AddRange(applicationHelpMap.Keys.Cast<string>());
                            }
                         });
 
